@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Audio;
-using AvatarBlockWar.ScreenManagement;
+using ScreenManagement;
 using AvatarBlockWar.Networking;
 using AvatarBlockWar.Screens.MenuScreens;
 

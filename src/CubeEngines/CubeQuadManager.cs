@@ -561,7 +561,6 @@ namespace CubeEngines
         public void UpdateQuadsWorker()
         {
             // Run this worker on its own hardware thread
-            Thread.CurrentThread.SetProcessorAffinity( new int[] { 4 } );
 
             // The worker exits only when it dequeues a null. Quads queued before that null are
             // still processed, so shutdown drains the queue first.
@@ -619,7 +618,6 @@ namespace CubeEngines
         public void CreateQuadsWorker()
         {
             // Run this worker on its own hardware thread
-            Thread.CurrentThread.SetProcessorAffinity( new int[] { 5 } );
 
             while ( true )
             {
@@ -672,7 +670,6 @@ namespace CubeEngines
         public void DeleteQuadsWorker()
         {
             // Run this worker on its own hardware thread
-            Thread.CurrentThread.SetProcessorAffinity( new int[] { 3 } );
 
             while ( true )
             {

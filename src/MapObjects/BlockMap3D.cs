@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 
-namespace MapObjects
+namespace AvatarBlockWar.MapObjects
 {
     /// <summary>
     /// A voxel grid holding one texture number per cell, where 0 means empty. The sizes are bytes,

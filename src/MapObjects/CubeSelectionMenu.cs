@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using CubeEngines;
 
-namespace MapObjects
+namespace AvatarBlockWar.MapObjects
 {
     public class CubeSelectionMenu
     {

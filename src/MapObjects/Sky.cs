@@ -14,7 +14,7 @@ using AvatarBlockWar;
 
 
 
-namespace MapObjects
+namespace AvatarBlockWar.MapObjects
 {
     /// <summary>
     /// A sky model drawn around the camera, behind everything else.

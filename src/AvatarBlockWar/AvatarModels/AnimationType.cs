@@ -18,7 +18,7 @@ namespace AvatarBlockWar.AvatarModels
         Idle4,
         Walk,
         Jump,
-        Faint,
+        Die,
         /// <summary>
         /// The Holds and WalkAnd values pair a stance with a weapon, rifle or pistol.
         /// </summary>

@@ -3,22 +3,17 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
-using CustomAvatarAnimation;
 using Microsoft.Xna.Framework.Content;
 using AvatarBlockWar.MapObjects;
 using ScreenManagement;
 using AvatarBlockWar.Screens.GameScreens;
-using AvatarBlockWar.BackgroundWorkers;
 using AvatarBlockWar.AudioManagers;
 using CubeEngines;
 using AvatarBlockWar.ParticleEngine;
 using AvatarBlockWar.ParticleEffects;
-using AvatarBlockWar.CubeMenus;
-using AvatarBlockWar.PlayerTools;
 using AvatarBlockWar.DataStorage;
 using AvatarBlockWar.PlayerProfiles;
 using AvatarBlockWar.SunLight;
-using AvatarBlockWar.HUD;
 
 namespace AvatarBlockWar.GameLogic
 {

@@ -17,12 +17,10 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Avatar;
 
 using AvatarBlockWar.PlayerProfiles;
 using AvatarBlockWar.AudioManagers;
-using AvatarBlockWar.XBlock;
-using AvatarBlockWar.Additives;
+using AvatarBlockWar.AvatarModels;
 using ScreenManagement;
 
 namespace AvatarBlockWar.GameLogic

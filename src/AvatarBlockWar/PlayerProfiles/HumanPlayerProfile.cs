@@ -8,14 +8,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using AvatarBlockWar.ScreenManagement;
+using ScreenManagement;
 using AvatarBlockWar.Tools;
 using AvatarBlockWar.ParticleEffects;
 using AvatarBlockWar.MapObjects;
-using AvatarBlockWar.CubeEngines;
+using CubeEngines;
 using AvatarBlockWar.AudioManagers;
 using AvatarBlockWar.AvatarModels;
-using AvatarBlockWar.Cameras;
+using Cameras;
 
 namespace AvatarBlockWar.PlayerProfiles
 {

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Audio;
-using AvatarBlockWar.ScreenManagement;
+using ScreenManagement;
 using AvatarBlockWar.Networking;
 using AvatarBlockWar.Screens.LobbyScreens;
 using AvatarBlockWar.GameLogic;
