@@ -26,6 +26,8 @@ namespace AvatarBlockWar
         public GameEngine()
         {
             graphics = new GraphicsDeviceManager(this);
+            // The cube texture atlas is 4096 pixels wide, past the Reach profile's limit.
+            graphics.GraphicsProfile = GraphicsProfile.HiDef;
             Content.RootDirectory = "Content";
             // Requests a 1280x720 back buffer.
             graphics.PreferredBackBufferWidth = 1280;

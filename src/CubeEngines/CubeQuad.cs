@@ -37,6 +37,11 @@ namespace CubeEngines
         public QuadState currentState = QuadState.NotCreated;
         public readonly object cubeLockObject = new object();
 
+        /// <summary>
+        /// The GPU buffer swap of the last rebuild, waiting for the game thread.
+        /// </summary>
+        Action pendingUpload;
+
         public BoundingBox quadBox;
 
         /// <summary>
@@ -70,6 +75,16 @@ namespace CubeEngines
             // Vertices are built relative to the section corner, so this translation places them
             // in the world.
             world = Matrix.CreateTranslation(minPoint);
+        }
+
+        /// <summary>
+        /// Runs the pending GPU buffer swap, if any. Call it on the game thread, holding
+        /// cubeLockObject.
+        /// </summary>
+        public void UploadBuffers()
+        {
+            if (pendingUpload != null) pendingUpload();
+            pendingUpload = null;
         }
 
         /// <summary>
@@ -189,68 +204,73 @@ namespace CubeEngines
                 }
             }
 
-            // The GPU buffers are replaced under cubeLockObject, so code that draws while holding
-            // the same lock sees a complete swap. Each old buffer is disposed before its
-            // replacement is created.
-            lock (cubeLockObject)
+            // DesktopGL creates GPU buffers on the game thread only, so this worker hands the
+            // finished meshes over and UploadBuffers, called by the draws, swaps in the new GPU
+            // buffers under cubeLockObject, so a draw holding the same lock sees a complete swap.
+            // Each old buffer is disposed before its replacement is created.
+            VertexPositionTexture[] solidVertices = solidCubeVertices, transparentVertices = transparentCubeVertices;
+            short[] solidIndices = solidCubeIndices, transparentIndices = transparentCubeIndices;
+            int solidVerticesCount = solidCubeVerticesCount, transparentVerticesCount = transparentCubeVerticesCount;
+            int solidIndicesCount = solidCubeIndicesCount, transparentIndicesCount = transparentCubeIndicesCount;
+            lock (cubeLockObject) pendingUpload = () =>
             {
                 // Zero-sized buffers cannot be created. When a mesh is empty, the old buffer is
                 // only disposed.
-                if (solidCubeVerticesCount > 0)
+                if (solidVerticesCount > 0)
                 {
                     if (solidCubeVertexBuffer != null) solidCubeVertexBuffer.Dispose();
                     
                     solidCubeVertexBuffer = new VertexBuffer(CubeQuadManager.graphicsDevice,
-                                typeof(VertexPositionTexture), solidCubeVerticesCount, BufferUsage.WriteOnly);
-                    solidCubeVertexBuffer.SetData(solidCubeVertices, 0, solidCubeVerticesCount);
+                                typeof(VertexPositionTexture), solidVerticesCount, BufferUsage.WriteOnly);
+                    solidCubeVertexBuffer.SetData(solidVertices, 0, solidVerticesCount);
                 }
                 else
                 {
                     if (solidCubeVertexBuffer != null) solidCubeVertexBuffer.Dispose();
                 }
 
-                if (transparentCubeVerticesCount > 0)
+                if (transparentVerticesCount > 0)
                 {
                     if (transparentCubeVertexBuffer != null) transparentCubeVertexBuffer.Dispose();
 
                     transparentCubeVertexBuffer = new VertexBuffer(CubeQuadManager.graphicsDevice,
-                                typeof(VertexPositionTexture), transparentCubeVerticesCount, BufferUsage.WriteOnly);
-                    transparentCubeVertexBuffer.SetData(transparentCubeVertices, 0, transparentCubeVerticesCount);
+                                typeof(VertexPositionTexture), transparentVerticesCount, BufferUsage.WriteOnly);
+                    transparentCubeVertexBuffer.SetData(transparentVertices, 0, transparentVerticesCount);
                 }
                 else
                 {
                     if (transparentCubeVertexBuffer != null) transparentCubeVertexBuffer.Dispose();
                 }
 
-                if (solidCubeIndicesCount > 0)
+                if (solidIndicesCount > 0)
                 {
                     if (solidCubeIndexBuffer != null) solidCubeIndexBuffer.Dispose();
 
                     solidCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, typeof(short),
-                        solidCubeIndicesCount, BufferUsage.WriteOnly);
-                    solidCubeIndexBuffer.SetData(solidCubeIndices, 0, solidCubeIndicesCount);
+                        solidIndicesCount, BufferUsage.WriteOnly);
+                    solidCubeIndexBuffer.SetData(solidIndices, 0, solidIndicesCount);
                 }
                 else
                 {
                     if (solidCubeIndexBuffer != null) solidCubeIndexBuffer.Dispose();
                 }
 
-                if (transparentCubeIndicesCount > 0)
+                if (transparentIndicesCount > 0)
                 {
                     if (transparentCubeIndexBuffer != null) transparentCubeIndexBuffer.Dispose();
 
                     transparentCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, typeof(short),
-                        transparentCubeIndicesCount, BufferUsage.WriteOnly);
-                    transparentCubeIndexBuffer.SetData(transparentCubeIndices, 0, transparentCubeIndicesCount);
+                        transparentIndicesCount, BufferUsage.WriteOnly);
+                    transparentCubeIndexBuffer.SetData(transparentIndices, 0, transparentIndicesCount);
                 }
                 else
                 {
                     if (transparentCubeIndexBuffer != null) transparentCubeIndexBuffer.Dispose();
                 }
-            }
+            };
 
-            // The CPU-side arrays are dropped once uploaded, so the large worst-case arrays do not
-            // stay in memory between rebuilds.
+            // The CPU-side arrays are dropped once handed over, so the large worst-case arrays do
+            // not stay in memory between rebuilds.
             solidCubeVertices = null;
             transparentCubeVertices = null;
             solidCubeIndices = null;

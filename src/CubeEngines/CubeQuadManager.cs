@@ -479,6 +479,9 @@ namespace CubeEngines
                 // Only one thread can access a cubeQuads buffers at any one time
                 lock ( cubeQuadsToDraw[i].cubeLockObject )
                 {
+                    // Swap in the buffers of the last rebuild
+                    cubeQuadsToDraw[i].UploadBuffers();
+
                     // Check the buffers exist
                     if ( cubeQuadsToDraw[i].solidCubeVertexBuffer == null || cubeQuadsToDraw[i].solidCubeVertexBuffer.IsDisposed ) continue;
 
