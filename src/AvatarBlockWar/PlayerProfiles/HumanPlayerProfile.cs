@@ -52,7 +52,7 @@ namespace AvatarBlockWar.PlayerProfiles
         public MouseState previousMouseState;
 
         /// <summary>
-        /// The PC turn rates are not read in this class. Mouse look goes through previousMouseState
+        /// The PC turn rates are the mouse's, per pixel moved. Mouse look goes through previousMouseState
         /// and SetMousePosition.
         /// </summary>
         private float turnLeftRightPC = MathHelper.ToRadians(0.3f);
@@ -68,6 +68,7 @@ namespace AvatarBlockWar.PlayerProfiles
             : base(playerId, playerName, isSurvivor, playerPosition, playerDirection)
         {
             this.viewPort = viewPort;
+            previousMouseState = Mouse.GetState();
             camera = new Camera(playerPosition, playerDirection);
             cubeSelectionMenu = new CubeSelectionMenu(content);
 
@@ -190,6 +191,11 @@ namespace AvatarBlockWar.PlayerProfiles
                     turnUpDown = (-turnUpDownXBOX * currentGamePadState.ThumbSticks.Right.Y);
                 else
                     turnUpDown = (turnUpDownXBOX * currentGamePadState.ThumbSticks.Right.Y);
+
+                // The mouse turns the same way, by how far it moved from the viewport centre.
+                turnLeftRight += (Program.invertedAxisX[(byte)playerIndex] ? 1 : -1) * turnLeftRightPC * (currentMouseState.X - previousMouseState.X);
+                turnUpDown += (Program.invertedAxisY[(byte)playerIndex] ? -1 : 1) * turnUpDownPC * (currentMouseState.Y - previousMouseState.Y);
+                SetMousePosition();
 
                 // Recoil adds up to ±0.5 degrees of random yaw and up to 0.1 degrees of upward
                 // kick per frame. It uses isShooting from the previous frame, because isShooting
