@@ -272,6 +272,8 @@ namespace AvatarBlockWar.GameLogic
             foreach (LocalNetworkGamer localGamer in networkSession.LocalGamers)
             {
                 HumanPlayerProfile gamerProfile = localGamer.Tag as HumanPlayerProfile;
+                // Each local gamer draws into its own part of the screen.
+                screenManager.GraphicsDevice.Viewport = gamerProfile.viewPort;
 
                 // The frustum is built from this player's own camera, so culling for the computer
                 // avatars and gamer tags happens per split screen.
@@ -461,6 +463,7 @@ namespace AvatarBlockWar.GameLogic
                 }
                 #endregion
             } 
+            screenManager.GraphicsDevice.Viewport = standardViewPort;
         }
         #endregion 
     }

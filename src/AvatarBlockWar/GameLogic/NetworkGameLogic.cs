@@ -207,6 +207,8 @@ namespace AvatarBlockWar.GameLogic
             {
                 
                 HumanPlayerProfile local = gamer.Tag as HumanPlayerProfile;
+                // Each local gamer draws into its own part of the screen.
+                screenManager.GraphicsDevice.Viewport = local.viewPort;
 
                 BoundingFrustum frustum = new BoundingFrustum(local.camera.view * local.camera.projection);
 
@@ -366,7 +368,7 @@ namespace AvatarBlockWar.GameLogic
                 }
                 
             }
-
+            screenManager.GraphicsDevice.Viewport = standardViewPort;
             
         }
 
