@@ -246,7 +246,7 @@ namespace CubeEngines
                 {
                     if (solidCubeIndexBuffer != null) solidCubeIndexBuffer.Dispose();
 
-                    solidCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, typeof(short),
+                    solidCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, IndexElementSize.SixteenBits,
                         solidIndicesCount, BufferUsage.WriteOnly);
                     solidCubeIndexBuffer.SetData(solidIndices, 0, solidIndicesCount);
                 }
@@ -259,7 +259,7 @@ namespace CubeEngines
                 {
                     if (transparentCubeIndexBuffer != null) transparentCubeIndexBuffer.Dispose();
 
-                    transparentCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, typeof(short),
+                    transparentCubeIndexBuffer = new IndexBuffer(CubeQuadManager.graphicsDevice, IndexElementSize.SixteenBits,
                         transparentIndicesCount, BufferUsage.WriteOnly);
                     transparentCubeIndexBuffer.SetData(transparentIndices, 0, transparentIndicesCount);
                 }
