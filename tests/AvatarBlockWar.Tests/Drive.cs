@@ -36,7 +36,9 @@ namespace AvatarBlockWar.Tests
         {
             InputState input = new InputState();
             input.CurrentGamePadStates[0] = new GamePadState(new GamePadThumbSticks(Vector2.Zero, rightStick),
-                new GamePadTriggers(leftTrigger, rightTrigger), new GamePadButtons(), new GamePadDPad());
+                new GamePadTriggers(leftTrigger, rightTrigger),
+                new GamePadButtons((leftTrigger > 0.5f ? Buttons.LeftTrigger : 0) | (rightTrigger > 0.5f ? Buttons.RightTrigger : 0)),
+                new GamePadDPad());
             return input;
         }
 

@@ -45,7 +45,8 @@ namespace AvatarBlockWar.Tests
                 MapDataStorage.BeginSaveMapToFile(Drive.Screens(game));
             });
             Assert.True(game.FramesUntil(() => File.Exists(Drive.MapFile(game, mapName)) &&
-                                              !Drive.Screens(game).GetScreens().OfType<MapBusyScreen>().Any()));
+                                              new FileInfo(Drive.MapFile(game, mapName)).Length == 4 + 192 * 192 * 32));
+            game.Frames(60);
         }
 
         [Fact]
