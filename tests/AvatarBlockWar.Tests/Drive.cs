@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using AvatarBlockWar.Screens.MenuScreens;
 using ScreenManagement;
 
 namespace AvatarBlockWar.Tests
@@ -56,6 +57,15 @@ namespace AvatarBlockWar.Tests
                     manager.AddScreen(screen, player);
             });
             game.Frames(40);
+        }
+
+        /// <summary>
+        /// The main menu over the background, for player one.
+        /// </summary>
+        public static MainMenuScreen MainMenu(GameFixture game)
+        {
+            Show(game, PlayerIndex.One, new BackgroundScreen(), new MainMenuScreen());
+            return WaitFor<MainMenuScreen>(game);
         }
 
         public static GameScreen Top(GameFixture game)

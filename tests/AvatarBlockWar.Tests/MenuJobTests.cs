@@ -27,12 +27,6 @@ namespace AvatarBlockWar.Tests
             this.game = game;
         }
 
-        MainMenuScreen MainMenu()
-        {
-            Drive.Show(game, PlayerIndex.One, new BackgroundScreen(), new MainMenuScreen());
-            return Drive.WaitFor<MainMenuScreen>(game);
-        }
-
         /// <summary>
         /// Saves a flat map under the name through the program's own save.
         /// </summary>
@@ -76,7 +70,7 @@ namespace AvatarBlockWar.Tests
         [InlineData("About us", typeof(AboutUsScreen))]
         public void MainMenuEntryOpensItsScreenForTheChoosingPlayer(string entry, System.Type screenType)
         {
-            Drive.Choose(game, MainMenu(), entry);
+            Drive.Choose(game, Drive.MainMenu(game), entry);
             game.Frames(5);
 
             GameScreen top = Drive.Top(game);
@@ -87,7 +81,7 @@ namespace AvatarBlockWar.Tests
         [Fact]
         public void NewMapTakesTheTypedNameIntoBuildModeOnTheChosenTerrain()
         {
-            Drive.Choose(game, MainMenu(), "New map");
+            Drive.Choose(game, Drive.MainMenu(game), "New map");
             NewMapScreen newMap = Drive.WaitFor<NewMapScreen>(game);
             byte terrain = (byte)((Program.terrainType + 1) % 4);
 
@@ -109,7 +103,7 @@ namespace AvatarBlockWar.Tests
             SaveMap("Edited");
             game.Run(() => Program.currentBlockMap3D.SetCubeValue(0, 0, 0, 0));
 
-            Drive.Choose(game, MainMenu(), "Edit map");
+            Drive.Choose(game, Drive.MainMenu(game), "Edit map");
             EditMapScreen edit = Drive.WaitFor<EditMapScreen>(game);
             while (!edit.menuEntries[0].Text.Contains("Edited"))
                 Drive.Press(game, edit, Keys.Enter);
@@ -124,7 +118,7 @@ namespace AvatarBlockWar.Tests
         public void DeleteMapAsksThenRemovesTheFileAndTheListEntry()
         {
             SaveMap("Doomed");
-            Drive.Choose(game, MainMenu(), "Delete map");
+            Drive.Choose(game, Drive.MainMenu(game), "Delete map");
             DeleteMapScreen delete = Drive.WaitFor<DeleteMapScreen>(game);
             while (!delete.menuEntries[0].Text.Contains("Doomed"))
                 Drive.Press(game, delete, Keys.Enter);
@@ -142,7 +136,7 @@ namespace AvatarBlockWar.Tests
         [Fact]
         public void ControllerSettingsInvertTheLookOfTheChoosingPlayer()
         {
-            Drive.Choose(game, MainMenu(), "Controller settings");
+            Drive.Choose(game, Drive.MainMenu(game), "Controller settings");
             ControllerSettingsScreen settings = Drive.WaitFor<ControllerSettingsScreen>(game);
             bool wasInverted = Program.invertedAxisX[0];
 
@@ -156,7 +150,7 @@ namespace AvatarBlockWar.Tests
         [Fact]
         public void HowToPlayTurnsThroughThreePagesAndAboutUsOpens()
         {
-            Drive.Choose(game, MainMenu(), "How to play");
+            Drive.Choose(game, Drive.MainMenu(game), "How to play");
             HowToPlayScreen howToPlay = Drive.WaitFor<HowToPlayScreen>(game);
             int[] pages = new int[4];
             for (int i = 0; i < 4; i++)

@@ -32,12 +32,6 @@ namespace AvatarBlockWar.Tests
             this.game = game;
         }
 
-        MainMenuScreen MainMenu()
-        {
-            Drive.Show(game, PlayerIndex.One, new BackgroundScreen(), new MainMenuScreen());
-            return Drive.WaitFor<MainMenuScreen>(game);
-        }
-
         /// <summary>
         /// Leaves the session through the lobby, as the host does, and confirms.
         /// </summary>
@@ -51,7 +45,7 @@ namespace AvatarBlockWar.Tests
         [Fact]
         public void SinglePlayerGameIsPlayedToItsEndAndBackToTheLobby()
         {
-            Drive.Choose(game, MainMenu(), "Single player game");
+            Drive.Choose(game, Drive.MainMenu(game), "Single player game");
             LocalGameLobbyScreen lobby = Drive.WaitFor<LocalGameLobbyScreen>(game);
             NetworkSession session = Drive.Field<NetworkSession>(lobby, "networkSession");
             Assert.Equal(NetworkSessionType.Local, session.SessionType);
@@ -100,7 +94,7 @@ namespace AvatarBlockWar.Tests
         public void NetworkGameCarriesTheHostsMapAndStateToAClientAndItsMovesBack()
         {
             // The host creates a System Link session through the menus.
-            Drive.Choose(game, MainMenu(), "System Link");
+            Drive.Choose(game, Drive.MainMenu(game), "System Link");
             Drive.Choose(game, Drive.WaitFor<CreateOrFindSessionScreen>(game), Resources.CreateSession);
             NetworkGameLobbyScreen lobby = Drive.WaitFor<NetworkGameLobbyScreen>(game);
             NetworkSession host = Drive.Field<NetworkSession>(lobby, "networkSession");
