@@ -12,7 +12,7 @@ using Xunit;
 namespace AvatarBlockWar.Tests
 {
     /// <summary>
-    /// Build mode, played through the gameplay screen and its pause menu.
+    /// Build mode, played through the gameplay screen and its pause menu; the menu music waits meanwhile.
     /// </summary>
     [Collection("Game")]
     public class BuildModeTests
@@ -46,6 +46,7 @@ namespace AvatarBlockWar.Tests
             Drive.Show(game, PlayerIndex.One, new GameplayScreen(null, 0));
             GameplayScreen gameplay = Drive.WaitFor<GameplayScreen>(game);
             HumanPlayerProfile player = (HumanPlayerProfile)Gamer.SignedInGamers[PlayerIndex.One].Tag;
+            Assert.True(game.Run(() => Program.menuMusic.IsPaused));
 
             // Look down at the ground in front, then hold the right trigger with the hammer.
             for (int i = 0; i < 30; i++)
@@ -88,6 +89,7 @@ namespace AvatarBlockWar.Tests
             Drive.WaitFor<PauseMenuScreen>(game);
             Drive.Choose(game, pause, "Quit to main menu");
             Assert.NotNull(Drive.WaitFor<MainMenuScreen>(game));
+            Assert.True(game.Run(() => Program.menuMusic.IsPlaying && !Program.menuMusic.IsPaused));
         }
     }
 }
