@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Reflection;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.GamerServices
@@ -166,14 +165,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// The game's device. XNA's renderer finds it through the gamer services; MonoGame keeps
-        /// the running Game in an internal static property.
+        /// The game's device. XNA's renderer finds it through the gamer services, as here: the
+        /// GamerServicesComponent hands its game on.
         /// </summary>
         static GraphicsDevice FindGraphicsDevice()
         {
-            PropertyInfo instance = typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static);
-            Game game = (Game)instance.GetValue(null);
-            return game.GraphicsDevice;
+            return Guide.game.GraphicsDevice;
         }
 
         /// <summary>
