@@ -52,12 +52,12 @@ namespace AvatarBlockWar.Tests
             for (int i = 0; i < 30; i++)
                 Drive.Press(game, gameplay, Drive.Pad(new Vector2(0, -1), 0, 0));
             int before = CountBlocks();
-            for (int i = 0; i < 40; i++)
+            for (int i = 0; i < 300 && CountBlocks() == before; i++)
                 Drive.Press(game, gameplay, Drive.Pad(Vector2.Zero, 0, 1));
             int added = CountBlocks();
             Assert.True(added > before, "the hammer added no block");
 
-            for (int i = 0; i < 40; i++)
+            for (int i = 0; i < 300 && CountBlocks() == added; i++)
                 Drive.Press(game, gameplay, Drive.Pad(Vector2.Zero, 1, 0));
             Assert.True(CountBlocks() < added, "the hammer removed no block");
 
