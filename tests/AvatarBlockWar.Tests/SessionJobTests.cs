@@ -79,7 +79,6 @@ namespace AvatarBlockWar.Tests
             Assert.True(logic.gameHasEnded);
 
             // The end screen names the winner; the host goes back to the lobby, then leaves.
-            Drive.Press(game, gameplay, Keys.None);
             EndGameScreen end = Drive.WaitFor<EndGameScreen>(game);
             Assert.Equal(human.isNative ? "NATIVES" : "SETTLERS", logic.winningTeam);
             Drive.Press(game, end, Keys.Enter);
@@ -174,7 +173,6 @@ namespace AvatarBlockWar.Tests
             Drive.Choose(game, pause, "Resume");
             game.Run(() => hostLogic.numberOfSettlerLives = 0);
             game.Frames(2);
-            Drive.Press(game, gameplay, Keys.None);
             Drive.Press(game, Drive.WaitFor<EndGameScreen>(game), Keys.Enter);
             Assert.True(game.FramesUntil(() => { client.Update(); return client.SessionState == NetworkSessionState.Lobby; }));
             game.Run(() => clientLogic.Dispose());
