@@ -563,8 +563,6 @@ namespace CubeEngines
         /// </summary>
         public void UpdateQuadsWorker()
         {
-            // Run this worker on its own hardware thread
-
             // The worker exits only when it dequeues a null. Quads queued before that null are
             // still processed, so shutdown drains the queue first.
             while ( true )
@@ -620,8 +618,6 @@ namespace CubeEngines
         /// </summary>
         public void CreateQuadsWorker()
         {
-            // Run this worker on its own hardware thread
-
             while ( true )
             {
                 // Create a quad
@@ -672,8 +668,6 @@ namespace CubeEngines
         /// </summary>
         public void DeleteQuadsWorker()
         {
-            // Run this worker on its own hardware thread
-
             while ( true )
             {
                 // Create a quad
