@@ -9,6 +9,7 @@ using ScreenManagement;
 using AvatarBlockWar.DataStorage;
 using AvatarBlockWar.Networking;
 using AvatarBlockWar.Screens.GameScreens;
+using AvatarBlockWar.Screens.MenuScreens;
 #endregion
 
 namespace AvatarBlockWar.Screens.LobbyScreens
@@ -30,12 +31,6 @@ namespace AvatarBlockWar.Screens.LobbyScreens
         const string GamersText = "GAMERS";
         const string HostText = " (host)";
         const string JoinText = "Join";
-
-        /// <summary>
-        /// The names of the terrain types, in the order of Program.terrainType (as NewMapScreen).
-        /// </summary>
-        static readonly string[] terrainTypes = { "Flat grass", "Rocky grass", "Sand canyon",
-                                                  "Rocky mountains" };
 
         /// <summary>
         /// The numbers of lives a team can start with.
@@ -125,7 +120,7 @@ namespace AvatarBlockWar.Screens.LobbyScreens
         /// </summary>
         void LoadMapChoices()
         {
-            mapChoices = new List<string>(terrainTypes);
+            mapChoices = new List<string>(NewMapScreen.terrainTypes);
 
             // Null when there is no storage device; the names carry the ".map" extension.
             string[] mapNames = MapDataStorage.GetMapNames(Program.commonStorageDevice);
@@ -139,7 +134,7 @@ namespace AvatarBlockWar.Screens.LobbyScreens
 
             if (Program.useCustomMap)
             {
-                int savedMap = mapChoices.IndexOf(Program.selectedMapName, terrainTypes.Length);
+                int savedMap = mapChoices.IndexOf(Program.selectedMapName, NewMapScreen.terrainTypes.Length);
                 if (savedMap >= 0)
                     currentMapChoice = savedMap;
             }
@@ -150,7 +145,7 @@ namespace AvatarBlockWar.Screens.LobbyScreens
         /// </summary>
         void ApplyMapChoice()
         {
-            Program.useCustomMap = currentMapChoice >= terrainTypes.Length;
+            Program.useCustomMap = currentMapChoice >= NewMapScreen.terrainTypes.Length;
 
             if (Program.useCustomMap)
                 Program.selectedMapName = mapChoices[currentMapChoice];

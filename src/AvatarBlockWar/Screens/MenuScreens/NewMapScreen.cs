@@ -27,7 +27,7 @@ namespace AvatarBlockWar.Screens.MenuScreens
         /// The order must match the terrain type numbers handled by BlockMap3D: index 0 is flat
         /// grass and index 3 is rocky mountains.
         /// </summary>
-        string[] terrainTypes = { "Flat grass" , "Rocky grass", "Sand canyon", 
+        internal static readonly string[] terrainTypes = { "Flat grass" , "Rocky grass", "Sand canyon", 
                                     "Rocky mountains"};
         int currentTerrainType = 0;
         #endregion
