@@ -208,11 +208,15 @@ namespace CubeEngines
             // finished meshes over and UploadBuffers, called by the draws, swaps in the new GPU
             // buffers under cubeLockObject, so a draw holding the same lock sees a complete swap.
             // Each old buffer is disposed before its replacement is created.
-            VertexPositionTexture[] solidVertices = solidCubeVertices, transparentVertices = transparentCubeVertices;
-            short[] solidIndices = solidCubeIndices, transparentIndices = transparentCubeIndices;
-            int solidVerticesCount = solidCubeVerticesCount, transparentVerticesCount = transparentCubeVerticesCount;
-            int solidIndicesCount = solidCubeIndicesCount, transparentIndicesCount = transparentCubeIndicesCount;
-            lock (cubeLockObject) pendingUpload = () =>
+            VertexPositionTexture[] solidVertices = solidCubeVertices;
+            VertexPositionTexture[] transparentVertices = transparentCubeVertices;
+            short[] solidIndices = solidCubeIndices;
+            short[] transparentIndices = transparentCubeIndices;
+            int solidVerticesCount = solidCubeVerticesCount;
+            int transparentVerticesCount = transparentCubeVerticesCount;
+            int solidIndicesCount = solidCubeIndicesCount;
+            int transparentIndicesCount = transparentCubeIndicesCount;
+            Action upload = () =>
             {
                 // Zero-sized buffers cannot be created. When a mesh is empty, the old buffer is
                 // only disposed.
@@ -269,8 +273,13 @@ namespace CubeEngines
                 }
             };
 
-            // The CPU-side arrays are dropped once handed over, so the large worst-case arrays do
-            // not stay in memory between rebuilds.
+            lock (cubeLockObject)
+            {
+                pendingUpload = upload;
+            }
+
+            // The CPU-side arrays are dropped once handed over, and the next draw uploads them,
+            // in view or not, so the large worst-case arrays do not stay in memory between rebuilds.
             solidCubeVertices = null;
             transparentCubeVertices = null;
             solidCubeIndices = null;

@@ -468,6 +468,12 @@ namespace CubeEngines
             // Draw each cubeQuad
             for ( int i = 0; i < cubeQuadsToDrawCounter; i++ )
             {
+                // Swap in the buffers of the last rebuild, whether or not the cubeQuad is in view
+                lock ( cubeQuadsToDraw[i].cubeLockObject )
+                {
+                    cubeQuadsToDraw[i].UploadBuffers();
+                }
+
                 //  Frustum Check
                 if ( frustum.Contains( cubeQuadsToDraw[i].quadBox ) == ContainmentType.Disjoint ) continue;
 
@@ -479,9 +485,6 @@ namespace CubeEngines
                 // Only one thread can access a cubeQuads buffers at any one time
                 lock ( cubeQuadsToDraw[i].cubeLockObject )
                 {
-                    // Swap in the buffers of the last rebuild
-                    cubeQuadsToDraw[i].UploadBuffers();
-
                     // Check the buffers exist
                     if ( cubeQuadsToDraw[i].solidCubeVertexBuffer == null || cubeQuadsToDraw[i].solidCubeVertexBuffer.IsDisposed ) continue;
 

@@ -180,8 +180,8 @@ namespace AvatarBlockWar.PlayerProfiles
                 float turnLeftRight = 0.0f;
                 float turnUpDown   = 0.0f;
 
-                // Yaw and pitch come only from the right stick, at 1.4 degrees per frame at full
-                // tilt. The stored option flips the sign of each axis.
+                // Yaw and pitch come from the right stick, at 1.4 degrees per frame at full tilt,
+                // and for player one also from the mouse. The stored option flips the sign of each axis.
                 if (!Program.invertedAxisX[(byte)playerIndex])
                     turnLeftRight = (-turnLeftRightXBOX * currentGamePadState.ThumbSticks.Right.X);
                 else
@@ -192,10 +192,14 @@ namespace AvatarBlockWar.PlayerProfiles
                 else
                     turnUpDown = (turnUpDownXBOX * currentGamePadState.ThumbSticks.Right.Y);
 
-                // The mouse turns the same way, by how far it moved from the viewport centre.
-                turnLeftRight += (Program.invertedAxisX[(byte)playerIndex] ? 1 : -1) * turnLeftRightPC * (currentMouseState.X - previousMouseState.X);
-                turnUpDown += (Program.invertedAxisY[(byte)playerIndex] ? -1 : 1) * turnUpDownPC * (currentMouseState.Y - previousMouseState.Y);
-                SetMousePosition();
+                // The mouse belongs to player one, as the keyboard does. It turns the same way, by
+                // how far it moved from the viewport centre.
+                if (playerIndex == PlayerIndex.One)
+                {
+                    turnLeftRight += (Program.invertedAxisX[(byte)playerIndex] ? 1 : -1) * turnLeftRightPC * (currentMouseState.X - previousMouseState.X);
+                    turnUpDown += (Program.invertedAxisY[(byte)playerIndex] ? -1 : 1) * turnUpDownPC * (currentMouseState.Y - previousMouseState.Y);
+                    SetMousePosition();
+                }
 
                 // Recoil adds up to ±0.5 degrees of random yaw and up to 0.1 degrees of upward
                 // kick per frame. It uses isShooting from the previous frame, because isShooting
