@@ -1,6 +1,6 @@
 // Stand-in for XNA 4.0's Microsoft.Xna.Framework.GamerServices.AvatarAnimation and
 // AvatarAnimationPreset (the built-in avatar animations), which MonoGame does not have. There is no
-// animation data: every clip keeps the avatar in its bind pose while its clock runs.
+// animation data: every clip keeps the avatar in its bind pose.
 using System;
 using System.Collections.ObjectModel;
 
@@ -23,8 +23,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     }
 
     /// <summary>
-    /// Plays one preset: a clock over the clip's length, and the bone transforms and expression at
-    /// the current time.
+    /// Plays one preset: the bone transforms and expression of the bind pose.
     /// </summary>
     public class AvatarAnimation
     {
@@ -37,16 +36,12 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         static readonly ReadOnlyCollection<Matrix> bindPoseTransforms = CreateBindPoseTransforms();
 
-        TimeSpan currentPosition = TimeSpan.Zero;
-
         #endregion
 
         #region Constructors
 
         public AvatarAnimation(AvatarAnimationPreset animationPreset)
         {
-            // Every clip is a few seconds long, so a looping clip wraps now and then.
-            Length = TimeSpan.FromSeconds(3 + (int)animationPreset % 3);
         }
 
         #endregion
@@ -62,46 +57,22 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// The facial expression at the current time.
+        /// The facial expression.
         /// </summary>
         public AvatarExpression Expression
         {
             get { return new AvatarExpression(); }
         }
 
-        /// <summary>
-        /// The time into the clip, from zero to Length.
-        /// </summary>
-        public TimeSpan CurrentPosition
-        {
-            get { return currentPosition; }
-            set { currentPosition = value; }
-        }
-
-        /// <summary>
-        /// The length of the clip.
-        /// </summary>
-        public TimeSpan Length { get; private set; }
-
         #endregion
 
         #region Methods
 
         /// <summary>
-        /// Moves the clock on by elapsedAnimationTime. A looping clip wraps at its end; any other
-        /// stops there.
+        /// The bind pose does not change with time, so there is nothing to move on.
         /// </summary>
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
         {
-            currentPosition += elapsedAnimationTime;
-
-            if (currentPosition >= Length)
-            {
-                if (loop)
-                    currentPosition = TimeSpan.FromTicks(currentPosition.Ticks % Length.Ticks);
-                else
-                    currentPosition = Length;
-            }
         }
 
         static ReadOnlyCollection<Matrix> CreateBindPoseTransforms()

@@ -1,9 +1,8 @@
 // Stand-in for XNA 4.0's Microsoft.Xna.Framework.GamerServices.AvatarRenderer (draws a gamer's
 // avatar), which MonoGame does not have. There is no avatar art: the body is a plain box of the
 // avatar's height in its description's colour, feet at the origin of World, facing +Z. The skeleton
-// has the 71 bones of an XNA avatar, of which a few (hips, back, neck, head, right shoulder and the
-// right hand, bone 49, that holds objects) are placed; the others sit at the hips.
-using System;
+// has the 71 bones of an XNA avatar, of which a few (hips, upper back, right shoulder and the right
+// hand, bone 49, that holds objects) are placed; the others sit at the hips.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Microsoft.Xna.Framework.Graphics;
@@ -13,7 +12,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>
     /// Draws the avatar of one description with the bone transforms of an animation.
     /// </summary>
-    public class AvatarRenderer : IDisposable
+    public class AvatarRenderer
     {
         #region Fields
 
@@ -55,8 +54,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             pose[0] = Matrix.Identity;                                                // root, at the feet
             SetBone(pose, parents, 1, 0, Matrix.CreateTranslation(0, 0.52f * height, 0));   // lower back (hips)
             SetBone(pose, parents, 4, 1, Matrix.CreateTranslation(0, 0.2f * height, 0));    // upper back
-            SetBone(pose, parents, 9, 4, Matrix.CreateTranslation(0, 0.13f * height, 0));   // neck
-            SetBone(pose, parents, 14, 9, Matrix.CreateTranslation(0, 0.07f * height, 0));  // head
             SetBone(pose, parents, 13, 4, Matrix.CreateTranslation(-0.18f, 0.11f * height, 0)); // right shoulder
 
             // The right hand holds objects a little in front of the body at 0.6 of the height. Its
@@ -109,8 +106,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             get { return parentBones; }
         }
-
-        public bool IsDisposed { get; private set; }
 
         #endregion
 
@@ -179,9 +174,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
         {
-            if (IsDisposed)
-                throw new ObjectDisposedException("AvatarRenderer");
-
             if (effect == null)
             {
                 effect = new BasicEffect(FindGraphicsDevice());
@@ -204,15 +196,6 @@ namespace Microsoft.Xna.Framework.GamerServices
                 pass.Apply();
                 graphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, vertices, 0, vertices.Length, indices, 0, indices.Length / 3);
             }
-        }
-
-        public void Dispose()
-        {
-            if (effect != null)
-                effect.Dispose();
-
-            effect = null;
-            IsDisposed = true;
         }
 
         #endregion

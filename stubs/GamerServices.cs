@@ -34,11 +34,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// A slot the game may use to keep its own object on this gamer.
         /// </summary>
         public object Tag { get; set; }
-
-        public override string ToString()
-        {
-            return Gamertag;
-        }
     }
 
     /// <summary>
@@ -117,10 +112,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public class GamerPrivilegeException : Exception
     {
-        public GamerPrivilegeException()
-            : base("The gamer does not have the privilege for this operation.")
-        {
-        }
     }
 
     /// <summary>
@@ -128,15 +119,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public class InviteAcceptedEventArgs : EventArgs
     {
-        internal InviteAcceptedEventArgs(SignedInGamer gamer)
-        {
-            Gamer = gamer;
-        }
-
-        /// <summary>
-        /// The gamer who accepted the invite.
-        /// </summary>
-        public SignedInGamer Gamer { get; private set; }
     }
 
     #endregion

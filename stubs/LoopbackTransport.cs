@@ -26,7 +26,6 @@ namespace Microsoft.Xna.Framework.Net
         State,
         Data,
         AddGamer,
-        Leave,
         Ended,
     }
 
@@ -88,10 +87,8 @@ namespace Microsoft.Xna.Framework.Net
         public byte[] Data;
         public int Machine;
         public int MaxGamers;
-        public NetworkSessionType SessionType;
         public NetworkSessionJoinError JoinError;
         public NetworkSessionEndReason EndReason;
-        byte[] frame;
 
         public SessionMessage(MessageKind kind)
         {
@@ -99,14 +96,10 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// The frame: a 4-byte length, then the message (made once, for every machine it goes to).
+        /// The frame: a 4-byte length, then the message.
         /// </summary>
         public byte[] ToFrame()
         {
-            if (frame != null)
-            {
-                return frame;
-            }
             MemoryStream stream = new MemoryStream(Data == null ? 64 : Data.Length + 16);
             BinaryWriter writer = new BinaryWriter(stream);
             writer.Write(0);
@@ -118,7 +111,6 @@ namespace Microsoft.Xna.Framework.Net
                     break;
                 case MessageKind.Welcome:
                     writer.Write(Machine);
-                    writer.Write((byte)SessionType);
                     writer.Write(MaxGamers);
                     writer.Write((byte)State);
                     WriteGamers(writer, Gamers);
@@ -147,7 +139,7 @@ namespace Microsoft.Xna.Framework.Net
                     break;
             }
             writer.Flush();
-            frame = stream.ToArray();
+            byte[] frame = stream.ToArray();
             BitConverter.TryWriteBytes(new Span<byte>(frame, 0, 4), frame.Length - 4);
             return frame;
         }
@@ -162,7 +154,6 @@ namespace Microsoft.Xna.Framework.Net
                     break;
                 case MessageKind.Welcome:
                     message.Machine = reader.ReadInt32();
-                    message.SessionType = (NetworkSessionType)reader.ReadByte();
                     message.MaxGamers = reader.ReadInt32();
                     message.State = (NetworkSessionState)reader.ReadByte();
                     message.Gamers = ReadGamers(reader);
@@ -361,7 +352,7 @@ namespace Microsoft.Xna.Framework.Net
                     connection.EndRead();
                     return;
                 }
-                while ((message = connection.Read()) != null && message.Kind != MessageKind.Leave)
+                while ((message = connection.Read()) != null)
                 {
                     if (message.Kind == MessageKind.Data)
                     {
@@ -374,9 +365,6 @@ namespace Microsoft.Xna.Framework.Net
                     }
                 }
                 host.RemoveMachine(machine);
-                while (message != null && connection.Read() != null)
-                {
-                }
                 connection.EndRead();
             });
             thread.IsBackground = true;
@@ -484,8 +472,6 @@ namespace Microsoft.Xna.Framework.Net
             }
         }
 
-        public bool AllowJoinInProgress { get; set; }
-
         void AcceptLoop()
         {
             try
@@ -534,7 +520,6 @@ namespace Microsoft.Xna.Framework.Net
             return new SessionMessage(MessageKind.Welcome)
             {
                 Machine = machine,
-                SessionType = sessionType,
                 MaxGamers = maxGamers,
                 State = state,
                 Gamers = new List<GamerInfo>(roster),
@@ -555,7 +540,7 @@ namespace Microsoft.Xna.Framework.Net
                 {
                     error = NetworkSessionJoinError.SessionNotFound;
                 }
-                else if (state == NetworkSessionState.Playing && !AllowJoinInProgress)
+                else if (state == NetworkSessionState.Playing)
                 {
                     error = NetworkSessionJoinError.SessionNotJoinable;
                 }
@@ -589,7 +574,7 @@ namespace Microsoft.Xna.Framework.Net
             lock (sync)
             {
                 if (ended || !machines.ContainsKey(machine) || roster.Count >= maxGamers ||
-                    (state == NetworkSessionState.Playing && !AllowJoinInProgress))
+                    state == NetworkSessionState.Playing)
                 {
                     return;
                 }
@@ -831,13 +816,12 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// The sessions of that type in the Lobby with open slots, this process's first. Files of
-        /// ended processes are removed.
+        /// The sessions of that type in the Lobby with open slots. Files of ended processes are
+        /// removed.
         /// </summary>
         public static List<AvailableNetworkSession> Find(NetworkSessionType sessionType, List<SignedInGamer> localGamers)
         {
             List<AvailableNetworkSession> found = new List<AvailableNetworkSession>();
-            int ownCount = 0;
             if (sessionType == NetworkSessionType.Local || !Directory.Exists(Folder))
             {
                 return found;
@@ -860,10 +844,8 @@ namespace Microsoft.Xna.Framework.Net
                     NetworkSessionState state = (NetworkSessionState)Enum.Parse(typeof(NetworkSessionState), lines[5]);
                     if (type == sessionType && state == NetworkSessionState.Lobby && gamerCount < maxGamers)
                     {
-                        // This process's own sessions come first.
-                        found.Insert(pid == Environment.ProcessId ? ownCount++ : found.Count,
-                                     new AvailableNetworkSession(type, port, lines[2], gamerCount, maxGamers - gamerCount,
-                                                                 localGamers));
+                        found.Add(new AvailableNetworkSession(port, lines[2], gamerCount, maxGamers - gamerCount,
+                                                              localGamers));
                     }
                 }
                 catch (Exception)

@@ -17,7 +17,6 @@ namespace Microsoft.Xna.Framework.Net
         Local,
         SystemLink,
         PlayerMatch,
-        Ranked,
     }
 
     /// <summary>
@@ -25,7 +24,6 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public enum NetworkSessionState
     {
-        Creating,
         Lobby,
         Playing,
         /// <summary>
@@ -37,14 +35,9 @@ namespace Microsoft.Xna.Framework.Net
     /// <summary>
     /// How a packet is sent (the stand-in always delivers reliably and in order).
     /// </summary>
-    [Flags]
     public enum SendDataOptions
     {
-        None = 0,
-        Reliable = 1,
-        InOrder = 2,
-        ReliableInOrder = 3,
-        Chat = 4,
+        InOrder,
     }
 
     /// <summary>
@@ -88,7 +81,7 @@ namespace Microsoft.Xna.Framework.Net
 
         public byte Id { get; private set; }
         public bool IsHost { get; private set; }
-        public bool HasLeftSession { get; internal set; }
+        internal bool HasLeftSession { get; set; }
         internal NetworkSession Session { get; private set; }
 
         public bool IsLocal
@@ -177,11 +170,9 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public sealed class AvailableNetworkSession
     {
-        internal AvailableNetworkSession(NetworkSessionType sessionType, int port, string hostGamertag,
-                                         int currentGamerCount, int openPublicGamerSlots,
-                                         List<SignedInGamer> localGamers)
+        internal AvailableNetworkSession(int port, string hostGamertag, int currentGamerCount,
+                                         int openPublicGamerSlots, List<SignedInGamer> localGamers)
         {
-            SessionType = sessionType;
             Port = port;
             HostGamertag = hostGamertag;
             CurrentGamerCount = currentGamerCount;
@@ -193,7 +184,6 @@ namespace Microsoft.Xna.Framework.Net
         public int CurrentGamerCount { get; private set; }
         public int OpenPublicGamerSlots { get; private set; }
 
-        internal NetworkSessionType SessionType { get; private set; }
         internal int Port { get; private set; }
         internal List<SignedInGamer> LocalGamers { get; private set; }
     }
@@ -254,20 +244,6 @@ namespace Microsoft.Xna.Framework.Net
     }
 
     /// <summary>
-    /// Arguments of NetworkSession.GameStarted.
-    /// </summary>
-    public class GameStartedEventArgs : EventArgs
-    {
-    }
-
-    /// <summary>
-    /// Arguments of NetworkSession.GameEnded.
-    /// </summary>
-    public class GameEndedEventArgs : EventArgs
-    {
-    }
-
-    /// <summary>
     /// Arguments of NetworkSession.SessionEnded.
     /// </summary>
     public class NetworkSessionEndedEventArgs : EventArgs
@@ -289,10 +265,6 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public class NetworkException : Exception
     {
-        public NetworkException()
-        {
-        }
-
         public NetworkException(string message)
             : base(message)
         {
@@ -309,11 +281,6 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public class NetworkNotAvailableException : NetworkException
     {
-        public NetworkNotAvailableException()
-            : base("The network is not available.")
-        {
-        }
-
         public NetworkNotAvailableException(string message, Exception innerException)
             : base(message, innerException)
         {

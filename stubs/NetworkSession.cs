@@ -26,10 +26,8 @@ namespace Microsoft.Xna.Framework.Net
 
         readonly List<NetworkGamer> allGamers = new List<NetworkGamer>();
         readonly List<LocalNetworkGamer> localGamers = new List<LocalNetworkGamer>();
-        readonly List<NetworkGamer> remoteGamers = new List<NetworkGamer>();
         readonly GamerCollection<NetworkGamer> allGamersCollection;
         readonly GamerCollection<LocalNetworkGamer> localGamersCollection;
-        readonly GamerCollection<NetworkGamer> remoteGamersCollection;
 
         NetworkSessionState sessionState;
         bool ended;
@@ -50,18 +48,14 @@ namespace Microsoft.Xna.Framework.Net
         // The session events are raised in Update, on the game thread.
         public event EventHandler<GamerJoinedEventArgs> GamerJoined;
         public event EventHandler<GamerLeftEventArgs> GamerLeft;
-        public event EventHandler<GameStartedEventArgs> GameStarted;
-        public event EventHandler<GameEndedEventArgs> GameEnded;
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
         #endregion
 
         #region Initialization
 
-        NetworkSession(NetworkSessionType sessionType, int maxGamers, SessionHost host, IMachineLink link,
-                       SessionMessage welcome)
+        NetworkSession(int maxGamers, SessionHost host, IMachineLink link, SessionMessage welcome)
         {
-            SessionType = sessionType;
             MaxGamers = maxGamers;
             this.host = host;
             this.link = link;
@@ -69,7 +63,6 @@ namespace Microsoft.Xna.Framework.Net
             sessionState = welcome.State;
             allGamersCollection = new GamerCollection<NetworkGamer>(allGamers);
             localGamersCollection = new GamerCollection<LocalNetworkGamer>(localGamers);
-            remoteGamersCollection = new GamerCollection<NetworkGamer>(remoteGamers);
             // The gamers already in the session exist at once; GamerJoined is raised for each of
             // them in the first Update, as XNA does.
             foreach (GamerInfo info in welcome.Gamers)
@@ -84,7 +77,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         internal static NetworkSession CreateClient(IMachineLink link, SessionMessage welcome)
         {
-            return new NetworkSession(welcome.SessionType, welcome.MaxGamers, null, link, welcome);
+            return new NetworkSession(welcome.MaxGamers, null, link, welcome);
         }
 
         /// <summary>
@@ -142,7 +135,7 @@ namespace Microsoft.Xna.Framework.Net
             }
             LocalLink localLink = new LocalLink();
             SessionMessage welcome = sessionHost.Start(localLink, GamerInfo.Requests(gamers));
-            NetworkSession session = new NetworkSession(sessionType, maxGamers, sessionHost, localLink, welcome);
+            NetworkSession session = new NetworkSession(maxGamers, sessionHost, localLink, welcome);
             localLink.Session = session;
             sessionHost.Open();
             return session;
@@ -224,7 +217,6 @@ namespace Microsoft.Xna.Framework.Net
 
         #region Properties
 
-        public NetworkSessionType SessionType { get; private set; }
         public int MaxGamers { get; private set; }
         public bool IsDisposed { get; private set; }
 
@@ -238,21 +230,6 @@ namespace Microsoft.Xna.Framework.Net
             get { return host != null; }
         }
 
-        /// <summary>
-        /// Whether gamers may join while Playing (false: the host refuses them).
-        /// </summary>
-        public bool AllowJoinInProgress
-        {
-            get { return host != null && host.AllowJoinInProgress; }
-            set
-            {
-                if (host != null)
-                {
-                    host.AllowJoinInProgress = value;
-                }
-            }
-        }
-
         public GamerCollection<NetworkGamer> AllGamers
         {
             get { return allGamersCollection; }
@@ -261,11 +238,6 @@ namespace Microsoft.Xna.Framework.Net
         public GamerCollection<LocalNetworkGamer> LocalGamers
         {
             get { return localGamersCollection; }
-        }
-
-        public GamerCollection<NetworkGamer> RemoteGamers
-        {
-            get { return remoteGamersCollection; }
         }
 
         /// <summary>
@@ -431,17 +403,6 @@ namespace Microsoft.Xna.Framework.Net
                     {
                         sessionState = message.State;
                     }
-                    if (message.State == NetworkSessionState.Playing)
-                    {
-                        if (GameStarted != null)
-                        {
-                            GameStarted(this, new GameStartedEventArgs());
-                        }
-                    }
-                    else if (GameEnded != null)
-                    {
-                        GameEnded(this, new GameEndedEventArgs());
-                    }
                     break;
                 case MessageKind.Data:
                     {
@@ -486,7 +447,6 @@ namespace Microsoft.Xna.Framework.Net
             else
             {
                 gamer = new NetworkGamer(this, info.Id, info.Gamertag, info.IsHost);
-                remoteGamers.Add(gamer);
             }
             allGamers.Add(gamer);
             return gamer;
@@ -496,7 +456,6 @@ namespace Microsoft.Xna.Framework.Net
         {
             gamer.HasLeftSession = true;
             allGamers.Remove(gamer);
-            remoteGamers.Remove(gamer);
             LocalNetworkGamer local = gamer as LocalNetworkGamer;
             if (local != null)
             {
@@ -520,10 +479,6 @@ namespace Microsoft.Xna.Framework.Net
             }
             else
             {
-                if (!ended)
-                {
-                    link.Send(new SessionMessage(MessageKind.Leave));
-                }
                 link.Close();
             }
             ended = true;

@@ -20,17 +20,6 @@ namespace Microsoft.Xna.Framework.Net
             get { return (MemoryStream)BaseStream; }
         }
 
-        public int Length
-        {
-            get { return (int)Memory.Length; }
-        }
-
-        public int Position
-        {
-            get { return (int)Memory.Position; }
-            set { Memory.Position = value; }
-        }
-
         public void Write(Vector3 value)
         {
             Write(value.X);
@@ -82,7 +71,6 @@ namespace Microsoft.Xna.Framework.Net
         public int Position
         {
             get { return (int)Memory.Position; }
-            set { Memory.Position = value; }
         }
 
         public Vector3 ReadVector3()

@@ -10,8 +10,8 @@ namespace AvatarBlockWar.Networking
 {
     /// <summary>
     /// Shows short notification messages (a gamer joined or left, the session ended) over
-    /// everything else. Each message fades in, stays a few seconds and fades out. The component
-    /// registers itself in Game.Services as IMessageDisplay.
+    /// everything else. Each message stays a few seconds. The component registers itself in
+    /// Game.Services as IMessageDisplay.
     /// </summary>
     class MessageDisplayComponent : DrawableGameComponent, IMessageDisplay
     {
@@ -27,9 +27,7 @@ namespace AvatarBlockWar.Networking
         List<NotificationMessage> messages = new List<NotificationMessage>();
         readonly object syncObject = new object();
 
-        static readonly TimeSpan fadeInTime = TimeSpan.FromSeconds(0.25);
         static readonly TimeSpan showTime = TimeSpan.FromSeconds(4);
-        static readonly TimeSpan fadeOutTime = TimeSpan.FromSeconds(0.5);
 
         #endregion
 
@@ -58,37 +56,16 @@ namespace AvatarBlockWar.Networking
         #region Update and Draw
 
         /// <summary>
-        /// Ages the messages, slides the remaining ones up and drops those that have faded out.
+        /// Ages the messages and drops those that have been shown long enough.
         /// </summary>
         public override void Update(GameTime gameTime)
         {
             lock (syncObject)
             {
-                float targetPosition = 0;
-                int index = 0;
-
-                while (index < messages.Count)
-                {
-                    NotificationMessage message = messages[index];
-
-                    // Each message glides towards its slot in the list.
-                    float step = Math.Min((float)gameTime.ElapsedGameTime.TotalSeconds * 4, 1);
-                    message.Position += (targetPosition - message.Position) * step;
+                foreach (NotificationMessage message in messages)
                     message.Age += gameTime.ElapsedGameTime;
 
-                    if (message.Age < showTime + fadeOutTime)
-                    {
-                        index++;
-
-                        // A fading message gives up its slot to the ones below it.
-                        if (message.Age < showTime)
-                            targetPosition++;
-                    }
-                    else
-                    {
-                        messages.RemoveAt(index);
-                    }
-                }
+                messages.RemoveAll(message => message.Age >= showTime);
             }
         }
 
@@ -107,28 +84,18 @@ namespace AvatarBlockWar.Networking
 
                 spriteBatch.Begin();
 
-                foreach (NotificationMessage message in messages)
+                for (int i = 0; i < messages.Count; i++)
                 {
-                    float alpha = 1;
+                    NotificationMessage message = messages[i];
 
-                    if (message.Age < fadeInTime)
-                    {
-                        alpha = (float)(message.Age.TotalSeconds / fadeInTime.TotalSeconds);
-                    }
-                    else if (message.Age > showTime)
-                    {
-                        TimeSpan fadeOut = showTime + fadeOutTime - message.Age;
-                        alpha = (float)(fadeOut.TotalSeconds / fadeOutTime.TotalSeconds);
-                    }
-
-                    position.Y = 72 + message.Position * font.LineSpacing * scale;
+                    position.Y = 72 + i * font.LineSpacing * scale;
 
                     // Right-aligned: the origin is the text's right edge.
                     Vector2 origin = new Vector2(font.MeasureString(message.Text).X, 0);
 
-                    spriteBatch.DrawString(font, message.Text, position + Vector2.One, Color.Black * alpha,
+                    spriteBatch.DrawString(font, message.Text, position + Vector2.One, Color.Black,
                                            0, origin, scale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, message.Text, position, Color.White * alpha,
+                    spriteBatch.DrawString(font, message.Text, position, Color.White,
                                            0, origin, scale, SpriteEffects.None, 0);
                 }
 
@@ -149,8 +116,7 @@ namespace AvatarBlockWar.Networking
 
             lock (syncObject)
             {
-                // A new message starts below the others and slides up into place.
-                messages.Add(new NotificationMessage(formattedMessage, messages.Count));
+                messages.Add(new NotificationMessage(formattedMessage));
             }
         }
 
@@ -164,13 +130,11 @@ namespace AvatarBlockWar.Networking
         class NotificationMessage
         {
             public string Text;
-            public float Position;
             public TimeSpan Age;
 
-            public NotificationMessage(string text, float position)
+            public NotificationMessage(string text)
             {
                 Text = text;
-                Position = position;
                 Age = TimeSpan.Zero;
             }
         }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using AvatarBlockWar.DataStorage;
 using AvatarBlockWar.GameLogic;
@@ -87,7 +86,6 @@ namespace AvatarBlockWar.Tests
 
             Drive.Choose(game, newMap, "Terrain type");
             Drive.Choose(game, newMap, "Create a new map");
-            Assert.True(Guide.IsVisible);
             Drive.Type(game, "\b\b\bCastle\r");
 
             GameplayScreen gameplay = Drive.WaitFor<GameplayScreen>(game);

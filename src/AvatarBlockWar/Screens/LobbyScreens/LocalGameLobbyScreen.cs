@@ -25,8 +25,8 @@ namespace AvatarBlockWar.Screens.LobbyScreens
         #region Fields
 
         const string LocalLobbyTitle = "SINGLE PLAYER GAME";
-        const string LivesText = "Lives: ";
-        const string MapText = "Map: ";
+        protected const string LivesText = "Lives: ";
+        protected const string MapText = "Map: ";
         const string StartGameText = "Start the game";
         const string GamersText = "GAMERS";
         const string HostText = " (host)";

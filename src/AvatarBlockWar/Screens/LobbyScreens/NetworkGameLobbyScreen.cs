@@ -23,8 +23,6 @@ namespace AvatarBlockWar.Screens.LobbyScreens
         #region Fields
 
         const string NetworkLobbyTitle = "NETWORK LOBBY";
-        const string LivesText = "Lives: ";
-        const string MapText = "Map: ";
         const string WaitingText = "Waiting for the host to start the game";
 
         /// <summary>

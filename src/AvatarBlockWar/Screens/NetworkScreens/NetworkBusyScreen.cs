@@ -20,11 +20,6 @@ namespace AvatarBlockWar.Screens.NetworkScreens
 
         IAsyncResult asyncResult;
 
-        /// <summary>
-        /// Drives the dots after the busy text.
-        /// </summary>
-        TimeSpan busyTime;
-
         #endregion
 
         #region Events
@@ -59,8 +54,6 @@ namespace AvatarBlockWar.Screens.NetworkScreens
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-            busyTime += gameTime.ElapsedGameTime;
-
             if (asyncResult != null && asyncResult.IsCompleted)
             {
                 // Cleared first, so the event is raised once only.
@@ -83,8 +76,7 @@ namespace AvatarBlockWar.Screens.NetworkScreens
             SpriteFont font = ScreenManager.font;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
-            string message = BusyText + new string('.', (int)(busyTime.TotalSeconds * 3) % 4);
-            Vector2 textSize = font.MeasureString(BusyText + "...");
+            Vector2 textSize = font.MeasureString(BusyText);
             Vector2 textPosition = (new Vector2(viewport.Width, viewport.Height) - textSize) / 2;
 
             const int hPad = 32;
@@ -96,7 +88,7 @@ namespace AvatarBlockWar.Screens.NetworkScreens
 
             spriteBatch.Begin();
             spriteBatch.Draw(ScreenManager.blankTexture, backgroundRectangle, Color.Black * 0.8f * TransitionAlpha);
-            spriteBatch.DrawString(font, message, textPosition, Color.White * TransitionAlpha);
+            spriteBatch.DrawString(font, BusyText, textPosition, Color.White * TransitionAlpha);
             spriteBatch.End();
         }
 
