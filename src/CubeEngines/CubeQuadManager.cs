@@ -252,9 +252,10 @@ namespace CubeEngines
         /// </summary>
         public void CreateQuads()
         {
-            // counterR becomes the first index and counterZ the third, and both wrap at 12. A map
-            // up to 12 * 16 = 192 blocks wide and deep fills each slot once. counterY never wraps,
-            // so a map taller than 2 * 16 = 32 blocks throws an IndexOutOfRangeException here.
+            // counterR becomes the first index and counterZ the third; each starts again at 0 for
+            // every row and layer, and both wrap at 12. A map up to 12 * 16 = 192 blocks wide and
+            // deep fills each slot once. counterY never wraps, so a map taller than 2 * 16 = 32
+            // blocks throws an IndexOutOfRangeException here.
             int counterR = 0;
             int counterY = 0;
             int counterZ = 0;
@@ -262,8 +263,10 @@ namespace CubeEngines
             // Go through all of the region quads
             for ( int y = 0; y < Program.currentBlockMap3D.mapHeightY; y += REGION_SIZE )
             {
+                counterZ = 0;
                 for ( int z = 0; z < Program.currentBlockMap3D.mapDepthZ; z += REGION_SIZE )
                 {
+                    counterR = 0;
                     for ( int x = 0; x < Program.currentBlockMap3D.mapWidthX; x += REGION_SIZE )
                     {
                         // Create the quad in its startingPosition
@@ -357,6 +360,9 @@ namespace CubeEngines
                         // The state is always read under lockStateChangeObject, because workers
                         // change it from other threads.
                         QuadState currentState;
+
+                        // A map smaller than 12 x 2 x 12 regions leaves the slots past its edge empty
+                        if ( cubeQuads[xIndex, yIndex, zIndex] == null ) continue;
                         
                         // Check it's within the area to be drawn
                         if ( xIndex >= minQuadX && xIndex <= maxQuadX && zIndex >= minQuadZ && zIndex <= maxQuadZ )
@@ -775,8 +781,8 @@ namespace CubeEngines
                             // Get a quad reference
                             cubeQuad = cubeQuads[i, k, j];
 
-                            // Dispose it
-                            cubeQuad.Dispose();
+                            // Dispose it, where the map reached this slot
+                            if ( cubeQuad != null ) cubeQuad.Dispose();
                         }
                     }
                 }

@@ -167,7 +167,8 @@ namespace ScreenManagement
             {
                 MenuEntry menuEntry = menuEntries[i];
 
-                // Slide each entry horizontally during transitions.
+                // Slide each entry horizontally during transitions, all by the same offset.
+                position.X = X_OFFSET;
                 if (ScreenState == ScreenState.TransitionOn)
                     position.X -= transitionOffset * 256;
                 else

@@ -7,6 +7,7 @@ using AvatarBlockWar.GameLogic;
 using AvatarBlockWar.PlayerProfiles;
 using AvatarBlockWar.Screens.GameScreens;
 using AvatarBlockWar.Screens.MenuScreens;
+using ScreenManagement;
 using Xunit;
 
 namespace AvatarBlockWar.Tests
@@ -61,6 +62,15 @@ namespace AvatarBlockWar.Tests
                 Drive.Press(game, gameplay, Drive.Pad(Vector2.Zero, 1, 0));
             Assert.True(CountBlocks() < added, "the hammer removed no block");
 
+            // Aimed at the open sky, the held trigger adds nothing.
+            int removed = CountBlocks();
+            for (int i = 0; i < 60; i++)
+                Drive.Press(game, gameplay, Drive.Pad(new Vector2(0, 1), 0, 0));
+            Assert.True(game.FramesUntil(() => player.blockDelayCounter <= 0));
+            for (int i = 0; i < 30; i++)
+                Drive.Press(game, gameplay, Drive.Pad(Vector2.Zero, 0, 1));
+            Assert.Equal(removed, CountBlocks());
+
             // Free flight from the pause menu: Page Up lifts the player.
             Drive.Press(game, gameplay, Keys.Escape);
             PauseMenuScreen pause = Drive.WaitFor<PauseMenuScreen>(game);
@@ -77,8 +87,18 @@ namespace AvatarBlockWar.Tests
                 Drive.Press(game, gameplay, Drive.Keys(Keys.PageUp));
             Assert.True(player.playerPosition.Y > height, "free flight did not rise");
 
-            // Save, and quit to the main menu.
+            // A save that fails is reported, and the device is chosen again.
             Drive.Press(game, gameplay, Keys.Escape);
+            pause = Drive.WaitFor<PauseMenuScreen>(game);
+            game.Run(() => Program.selectedMapName = new string('x', 300));
+            Drive.Choose(game, pause, "Save map");
+            Assert.True(game.FramesUntil(() => Drive.Screens(game).GetScreens().LastOrDefault() is MessageBoxScreen box &&
+                                              !(box is MapBusyScreen)));
+            Drive.Press(game, Drive.Top(game), Keys.Enter);
+            Assert.NotNull(Program.commonStorageDevice);
+            game.Run(() => Program.selectedMapName = "Built");
+
+            // Save, and quit to the main menu.
             pause = Drive.WaitFor<PauseMenuScreen>(game);
             File.Delete(Drive.MapFile(game, "Built"));
             Drive.Choose(game, pause, "Save map");

@@ -98,17 +98,18 @@ namespace AvatarBlockWar.Tests
         [Fact]
         public void EditMapListsTheSavedMapsAndOpensTheChosenOneAsSaved()
         {
-            SaveMap("Edited");
+            // A dot in the name is part of it.
+            SaveMap("Edited.v2");
             game.Run(() => Program.currentBlockMap3D.SetCubeValue(0, 0, 0, 0));
 
             Drive.Choose(game, Drive.MainMenu(game), "Edit map");
             EditMapScreen edit = Drive.WaitFor<EditMapScreen>(game);
-            while (!edit.menuEntries[0].Text.Contains("Edited"))
+            for (int i = 0; i < 20 && !edit.menuEntries[0].Text.EndsWith("Edited.v2"); i++)
                 Drive.Press(game, edit, Keys.Enter);
             Drive.Choose(game, edit, "Edit the selected map");
 
             Assert.NotNull(Drive.WaitFor<GameplayScreen>(game));
-            Assert.Equal("Edited", Program.selectedMapName);
+            Assert.Equal("Edited.v2", Program.selectedMapName);
             Assert.NotEqual(0, game.Run(() => Program.currentBlockMap3D.GetCubeValue(0, 0, 0)));
         }
 

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
 using AvatarBlockWar.AudioManagers;
+using CubeEngines;
 using AvatarBlockWar.GameLogic;
 using AvatarBlockWar.MapObjects;
 using AvatarBlockWar.ParticleEffects;
@@ -97,6 +98,15 @@ namespace AvatarBlockWar.Tests
                 Assert.Equal(60 - enemy.tools[enemy.currentTool].healthDamage, target.health);
                 enemy.aimingCollisionDistanceCube = float.MaxValue;
 
+                // A computer shooter's reach of 2000 is its own: a human shot from 1000 away misses.
+                Shoot(enemy, target, height + 30);
+                PlayerProfile human = new PlayerProfile(2, "Human", false, Vector3.Zero, new Vector3(0, 0, -1));
+                human.tools = enemy.tools;
+                human.bullet = new Bullet(target.playerPosition + new Vector3(0, 30, 1000), new Vector3(0, 0, -1));
+                target.CheckIfPlayersIsHitByBullet(new List<PlayerProfile> { target, enemy, human }, logic);
+                Assert.Equal(60 - enemy.tools[enemy.currentTool].healthDamage, target.health);
+                human.bullet = null;
+
                 // The last hit kills: the kill is the shooter's, and the target's team loses a life.
                 target.health = 2;
                 Shoot(enemy, target, 30);
@@ -158,6 +168,37 @@ namespace AvatarBlockWar.Tests
                 Assert.False(player.isDead);
                 Assert.Equal(100, player.health);
                 Assert.NotEqual(new Vector3(1000, 200, 1000), player.playerPosition);
+            });
+        }
+
+        [Fact]
+        public void APlayerCollidesWithBlocksInTheLastColumnAndLayerOfTheMap()
+        {
+            game.Run(() =>
+            {
+                Program.currentBlockMap3D = new BlockMap3D(192, 192, 32, 40, 0, game.Game.Content);
+                Program.currentBlockMap3D.SetCubeValue(191, 31, 100, 2);
+                ComputerPlayerProfile player = Player("Edge", false, new Vector3(191 * 40, 31 * 40, 100 * 40 + 20));
+
+                Assert.True(player.PlayerCollisionWithCube(Program.currentBlockMap3D, 50.0f));
+            });
+        }
+
+        [Fact]
+        public void AMapSmallerThanTheSectionGridGetsItsSectionsDrawnAndDisposed()
+        {
+            game.Run(() =>
+            {
+                Program.currentBlockMap3D = new BlockMap3D(64, 64, 32, 40, 0, game.Game.Content);
+                HumanPlayerProfile player = new HumanPlayerProfile(1, "Small", true, new Vector3(1000, 200, 1000),
+                    new Vector3(0, 0, -1), game.Game.GraphicsDevice.Viewport, game.Game.Content,
+                    game.Game.GraphicsDevice, Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[PlayerIndex.One]);
+                CubeQuad section = player.cubeEngine.cubeQuads[3, 1, 2];
+                Assert.Equal(new[] { 48, 16, 32 }, new[] { section.startX, section.startY, section.startZ });
+
+                player.cubeEngine.UpdateQuad(player);
+                Assert.Equal(32, player.cubeEngine.cubeQuadsToDrawCounter);
+                player.cubeEngine.Dispose();
             });
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
@@ -66,6 +67,9 @@ namespace AvatarBlockWar.Tests
                 game.Run(() =>
                 {
                     human.health = 100;
+                    // The human's own team holds its fire, so the kill is the human's.
+                    foreach (ComputerPlayerProfile friend in logic.computerPlayerProfiles.Where(computer => computer.isNative == human.isNative))
+                        friend.isShooting = false;
                     enemy.playerPosition = human.playerPosition + human.playerDirection * 100 +
                         new Vector3(0, 50 - (enemy.playerModel.avatarHeight - 20) / 2, 0);
                 });
@@ -98,18 +102,18 @@ namespace AvatarBlockWar.Tests
             NetworkSession host = Drive.Field<NetworkSession>(lobby, "networkSession");
             Assert.True(host.IsHost);
 
-            // Player two finds and joins it as another machine would.
+            // Players two and three find and join it as another machine would.
             NetworkSession client = game.Run(() =>
             {
                 IAsyncResult find = NetworkSession.BeginFind(NetworkSessionType.SystemLink,
-                    new[] { Gamer.SignedInGamers[PlayerIndex.Two] }, null, null, null);
+                    new[] { Gamer.SignedInGamers[PlayerIndex.Two], Gamer.SignedInGamers[PlayerIndex.Three] }, null, null, null);
                 find.AsyncWaitHandle.WaitOne(5000);
                 AvailableNetworkSessionCollection found = NetworkSession.EndFind(find);
                 IAsyncResult join = NetworkSession.BeginJoin(found.First(), null, null);
                 join.AsyncWaitHandle.WaitOne(5000);
                 return NetworkSession.EndJoin(join);
             });
-            Assert.True(game.FramesUntil(() => { client.Update(); return host.AllGamers.Count == 2 && client.AllGamers.Count == 2; }));
+            Assert.True(game.FramesUntil(() => { client.Update(); return host.AllGamers.Count == 3 && client.AllGamers.Count == 3; }));
 
             // The host starts: its map reaches the client's lobby, and the client's logic starts on it.
             NetworkGameLobbyScreen clientLobby = new NetworkGameLobbyScreen(client);
@@ -164,6 +168,15 @@ namespace AvatarBlockWar.Tests
             Assert.True(Vector3.Distance(clientPlayer.playerPosition, clientSeenByHost.playerPosition) < 40);
             Assert.True(Vector3.Distance(hostPlayer.playerPosition, hostSeenByClient.playerPosition) < 1);
             Assert.Equal(7, clientLogic.numberOfNativeLives);
+
+            // What the host relays of a client's own gamer, read by the other local gamer there,
+            // does not set that gamer back.
+            Vector3 moved = clientPlayer.playerPosition + new Vector3(40, 0, 0);
+            game.Run(() => clientPlayer.playerPosition = moved);
+            game.Frames(3);
+            Thread.Sleep(200);
+            game.Run(() => clientLogic.Update(new GameTime(TimeSpan.FromSeconds(3), TimeSpan.FromSeconds(1 / 30.0))));
+            Assert.Equal(moved, clientPlayer.playerPosition);
 
             // The pause menu opens in play; the host ends the round, and both are in the lobby.
             Drive.Press(game, gameplay, Keys.Escape);

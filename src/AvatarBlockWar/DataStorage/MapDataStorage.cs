@@ -109,6 +109,13 @@ namespace AvatarBlockWar.DataStorage
             if (MapDataStorage.saveMapScreen != null)
                 MapDataStorage.saveMapScreen.ExitScreen();
 
+            // A failed save has cleared the device: the player is told and asked to choose one.
+            if (Program.commonStorageDevice == null)
+            {
+                MessageBoxScreen savedMapMessage = new MessageBoxScreen(Resources.ConfirmSelectStorageDevice);
+                savedMapMessage.Accepted += ConfirmStorageDeviceSelection;
+                MapDataStorage.screenManager.AddScreen(savedMapMessage, null);
+            }
         }
 
         /// <summary>
@@ -149,6 +156,8 @@ namespace AvatarBlockWar.DataStorage
             }
             catch (Exception ex)
             {
+                // The map was not written, so the device is cleared as for any other failure.
+                Program.commonStorageDevice = null;
                 string err = ex.Message;
             }
             finally
@@ -380,8 +389,8 @@ namespace AvatarBlockWar.DataStorage
             // match is found (when match is found, return true).
             foreach(string mapname in mapNames)
             {
-                // Only the text before the first dot is compared, so "a.b.map" matches "a".
-                if (mapname.Split('.')[0] == mapNameToCheck)
+                // The name without its ".map" extension is compared, so "a.b.map" matches "a.b".
+                if (Path.GetFileNameWithoutExtension(mapname) == mapNameToCheck)
                 {
                     updt_mapExist = true;
                     break;

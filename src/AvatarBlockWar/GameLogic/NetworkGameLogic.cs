@@ -537,10 +537,10 @@ namespace AvatarBlockWar.GameLogic
                         if (isDead && !humanPlayer.isDead)                        
                             humanPlayer.playerModel.SetAnimation((byte)AnimationType.Die);
                         
-                        if (receiver.Id == ((LocalNetworkGamer)gamer).Id && !isDead && humanPlayer.isDead)                        
+                        if (receiver.IsLocal && !isDead && humanPlayer.isDead)                        
                             humanPlayer.playerPosition = StaticPlayerProfileMethods.getRandomStartPosition(humanPlayer.isNative);
 
-                        if (receiver.Id != ((LocalNetworkGamer)gamer).Id)
+                        if (!receiver.IsLocal)
                         {
                             humanPlayer.playerPosition = playerPosition;
                             humanPlayer.playerDirection = playerDirection;

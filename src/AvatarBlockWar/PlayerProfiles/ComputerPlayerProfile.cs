@@ -92,6 +92,10 @@ namespace AvatarBlockWar.PlayerProfiles
                     // eye cell, or thinner than the gaps between samples, does not block the view.
                     Vector3 dirXZ = new Vector3(direction.X, 0, direction.Z);
                     direction = dirXZ;
+                    // The turn below needs a unit vector. The samples step along dirXZ, whose
+                    // shorter steps end at the target's horizontal distance.
+                    if (direction != Vector3.Zero)
+                        direction.Normalize();
 
                     int steps = (int)(distance / 30);
                     Vector3 position = myEyes;

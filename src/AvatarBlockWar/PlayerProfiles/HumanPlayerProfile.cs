@@ -413,14 +413,16 @@ namespace AvatarBlockWar.PlayerProfiles
 
         /// <summary>
         /// Does at most one add or remove per blockDelayTime. With both triggers held, add wins.
-        /// The sound and delay start even if the map write was skipped. Only the local player
-        /// spawns particles.
+        /// Nothing happens while the aim hits no cube. The sound and delay start even if the map
+        /// write was skipped. Only the local player spawns particles.
         /// </summary>
         public void AddRemoveBlocks(GameTime gameTime, AudioManager audioManager, bool isLocal)
         {
             if (blockDelayCounter <= 0)
             {
                 AimingCollisionWithCube();
+                if (aimingCollisionDistanceCube == float.MaxValue)
+                    return;
 
                 if (addBlocks)
                 {

@@ -231,9 +231,11 @@ namespace AvatarBlockWar.PlayerProfiles
                 if (p.bullet == null)
                     continue;
 
-                // Computer shooters reach 2000 units, while the range starts at 400.
+                // Computer shooters reach 2000 units, and every other shooter 400.
                 if (p is ComputerPlayerProfile)
                     aimingCollisionDistancePlayer = 2000.0f;
+                else
+                    aimingCollisionDistancePlayer = 400.0f;
 
                 Nullable<float> headCollision = playerHeadBoundingSphere.Intersects(p.bullet.bulletRay);
                 Nullable<float> bodyCollision = playerBoundingBox.Intersects(p.bullet.bulletRay);
@@ -290,8 +292,8 @@ namespace AvatarBlockWar.PlayerProfiles
             foreach (PlayerProfile p in playerProfiles)
             {
                 // Only human players holding tool 3 affect blocks. Cube values above 1 are cleared
-                // to 0, while 0 and 1 stay. The bullet is cleared even when nothing is removed, so
-                // each shot acts once.
+                // to 0, while 0 and 1 stay, and nothing is hit while the aim hits no cube. The
+                // bullet is cleared even when nothing is removed, so each shot acts once.
                 if (p is HumanPlayerProfile)
                     if (p.currentTool == 3) // Check if he is carrying the build block gun
                     {
@@ -303,7 +305,7 @@ namespace AvatarBlockWar.PlayerProfiles
                             Int16 cube = blockMap3D.GetCubeValue((Int32)profile.cubeSelectionMenu.selectedBlock.X, (Int32)profile.cubeSelectionMenu.selectedBlock.Y, (Int32)profile.cubeSelectionMenu.selectedBlock.Z);
 
                             // If it is destructable then destroy it
-                            if (cube > 1)
+                            if (cube > 1 && profile.aimingCollisionDistanceCube < float.MaxValue)
                                 blockMap3D.SetCubeValue((Int32)profile.cubeSelectionMenu.selectedBlock.X, (Int32)profile.cubeSelectionMenu.selectedBlock.Y, (Int32)profile.cubeSelectionMenu.selectedBlock.Z, 0);
 
                             // Remove the bullet off the list
@@ -316,7 +318,8 @@ namespace AvatarBlockWar.PlayerProfiles
                             Vector3 bulletAim = bulletGun + (profile.playerDirection + new Vector3(0.0f, profile.lookUpDown, 0.0f)) * profile.aimingCollisionDistanceCube;
 
                             // Add Particle effects
-                            profile.cubeExplosionEffect.AddParticles(10, bulletAim, Vector3.Zero);
+                            if (profile.aimingCollisionDistanceCube < float.MaxValue)
+                                profile.cubeExplosionEffect.AddParticles(10, bulletAim, Vector3.Zero);
                         }
                     }
             }
@@ -382,9 +385,9 @@ namespace AvatarBlockWar.PlayerProfiles
             Int32 iMaxX = iMinX + 3;
             Int32 iMaxZ = iMinZ + 3;
 
-            if (iMaxX >= blockMap3D.mapWidthX) iMaxX = blockMap3D.mapWidthX - 1;
-            if (iMaxZ >= blockMap3D.mapDepthZ) iMaxZ = blockMap3D.mapDepthZ - 1;
-            if (iMaxY >= blockMap3D.mapHeightY) iMaxY = blockMap3D.mapHeightY - 1;
+            if (iMaxX > blockMap3D.mapWidthX) iMaxX = blockMap3D.mapWidthX;
+            if (iMaxZ > blockMap3D.mapDepthZ) iMaxZ = blockMap3D.mapDepthZ;
+            if (iMaxY > blockMap3D.mapHeightY) iMaxY = blockMap3D.mapHeightY;
 
             for (Int32 beamY = iMinY; beamY < iMaxY; beamY++)
             {

@@ -22,8 +22,8 @@ namespace AvatarBlockWar.PlayerProfiles
         {
             Vector3 startPosition = Vector3.Zero;
 
-            // A new Random per call is seeded from the clock, so two calls within the same tick
-            // give the same position.
+            // A new Random per call. On .NET each one takes its own random seed, not the clock,
+            // so two calls within the same tick still give different positions.
             Random myRandom = new Random();
 
             int start_h_x = 0;

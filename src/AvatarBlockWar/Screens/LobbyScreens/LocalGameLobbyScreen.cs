@@ -127,7 +127,7 @@ namespace AvatarBlockWar.Screens.LobbyScreens
             if (mapNames != null)
             {
                 foreach (string mapName in mapNames)
-                    mapChoices.Add(mapName.Split('.')[0]);
+                    mapChoices.Add(System.IO.Path.GetFileNameWithoutExtension(mapName));
             }
 
             currentMapChoice = Program.terrainType;

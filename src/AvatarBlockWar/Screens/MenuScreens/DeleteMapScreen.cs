@@ -32,14 +32,14 @@ namespace AvatarBlockWar.Screens.MenuScreens
         public DeleteMapScreen()
             : base("DELETE MAP")
         {
-            // Only the text before the first dot is kept, so "castle.map" shows as "castle". A
+            // Only the ".map" extension is dropped, so "castle.map" shows as "castle". A
             // null result becomes an empty list, so maps is never null after this.
             string[] mapNames = MapDataStorage.GetMapNames(Program.commonStorageDevice);
             if (mapNames != null)
             {
                 maps = new List<string>(mapNames.Length);
                 for (int i = 0; i < mapNames.Length; i++)
-                    maps.Add(mapNames[i].Split('.')[0]);
+                    maps.Add(System.IO.Path.GetFileNameWithoutExtension(mapNames[i]));
             }
             else
                 maps = new List<string>(10);

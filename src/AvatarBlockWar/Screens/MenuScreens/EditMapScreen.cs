@@ -35,14 +35,14 @@ namespace AvatarBlockWar.Screens.MenuScreens
         public EditMapScreen()
             : base("EDIT MAP")
         {
-            // Only the text before the first dot is kept. A null result becomes an empty list, so
+            // Only the ".map" extension is dropped. A null result becomes an empty list, so
             // the Count checks below never see null.
             string[] mapNames = MapDataStorage.GetMapNames(Program.commonStorageDevice);
             if (mapNames != null)
             {
                 maps = new List<string>(mapNames.Length);
                 for (int i = 0; i < mapNames.Length; i++)
-                    maps.Add(mapNames[i].Split('.')[0]);
+                    maps.Add(System.IO.Path.GetFileNameWithoutExtension(mapNames[i]));
             }
             else
                 maps = new List<string>(10);
