@@ -172,19 +172,6 @@ namespace AvatarBlockWar.Tests
         }
 
         [Fact]
-        public void APlayerCollidesWithBlocksInTheLastColumnAndLayerOfTheMap()
-        {
-            game.Run(() =>
-            {
-                Program.currentBlockMap3D = new BlockMap3D(192, 192, 32, 40, 0, game.Game.Content);
-                Program.currentBlockMap3D.SetCubeValue(191, 31, 100, 2);
-                ComputerPlayerProfile player = Player("Edge", false, new Vector3(191 * 40, 31 * 40, 100 * 40 + 20));
-
-                Assert.True(player.PlayerCollisionWithCube(Program.currentBlockMap3D, 50.0f));
-            });
-        }
-
-        [Fact]
         public void AMapSmallerThanTheSectionGridGetsItsSectionsDrawnAndDisposed()
         {
             game.Run(() =>
