@@ -67,8 +67,8 @@ namespace CubeEngines
             Vector3 minPoint = new Vector3(startX * cubeSize, startY * cubeSize, startZ * cubeSize);
             // The box always covers a full 16 blocks, even where UpdateQuad clamps the section at
             // the map edge.
-            Vector3 maxPoint = new Vector3(minPoint.X + cubeSize * 16, minPoint.Y + cubeSize * 16,
-                minPoint.Z + cubeSize * 16);
+            Vector3 maxPoint = new Vector3(minPoint.X + cubeSize * CubeQuadManager.REGION_SIZE, minPoint.Y + cubeSize * CubeQuadManager.REGION_SIZE,
+                minPoint.Z + cubeSize * CubeQuadManager.REGION_SIZE);
             
             quadBox = new BoundingBox(minPoint, maxPoint);
 
@@ -98,12 +98,12 @@ namespace CubeEngines
             // faces, at 4 vertices and 6 indices per face (24 and 36 per block). That way the Add
             // helpers never need to grow them.
             solidCubeVertices = new VertexPositionTexture[
-                (16 * 16 * 16) * 24];
+                CubeQuadManager.MAX_INSTANCE_COUNT * 24];
             transparentCubeVertices = new VertexPositionTexture[
-                (16 * 16 * 16) * 24];
+                CubeQuadManager.MAX_INSTANCE_COUNT * 24];
 
-            solidCubeIndices = new short[(16 * 16 * 16) * 36];
-            transparentCubeIndices = new short[(16 * 16 * 16) * 36];
+            solidCubeIndices = new short[CubeQuadManager.MAX_INSTANCE_COUNT * 36];
+            transparentCubeIndices = new short[CubeQuadManager.MAX_INSTANCE_COUNT * 36];
 
             // The counts are reset on every rebuild. They are the write cursors for the Add
             // helpers and later give the size of the uploaded buffers.
@@ -113,9 +113,9 @@ namespace CubeEngines
             solidCubeIndicesCount = 0;
             transparentCubeIndicesCount = 0;
 
-            int endX = startX + 16;
-            int endZ = startZ + 16;
-            int endY = startY + 16;
+            int endX = startX + CubeQuadManager.REGION_SIZE;
+            int endZ = startZ + CubeQuadManager.REGION_SIZE;
+            int endY = startY + CubeQuadManager.REGION_SIZE;
 
             // Sections at the far map edge can be partial. Clamping keeps GetCubeValue inside the
             // map; a section whose start lies past the edge yields no geometry.
@@ -145,34 +145,34 @@ namespace CubeEngines
                 nextX = -1;
             }
 
-            int classicZ;
-            int classicX;
-            int classicY;
+            int firstZ;
+            int firstX;
+            int firstY;
 
             // A loop that steps backward has to start at the last valid cell (end - 1), because
             // end is exclusive.
             if (nextX < 0)
-                classicX = endX - 1;
+                firstX = endX - 1;
             else
-                classicX = startX;
+                firstX = startX;
 
             if (nextZ < 0)
-                classicZ = endZ - 1;
+                firstZ = endZ - 1;
             else
-                classicZ = startZ;
+                firstZ = startZ;
 
             if (nextY < 0)
-                classicY = endY - 1;
+                firstY = endY - 1;
             else
-                classicY = startY;
+                firstY = startY;
 
             // The loop condition follows the step direction, so a descending loop stops after
             // startY and never overruns.
-            for (int y = classicY; nextY < 0 ? y >= startY : y < endY; y += nextY)
+            for (int y = firstY; nextY < 0 ? y >= startY : y < endY; y += nextY)
             {
-                for (int x = classicX; nextX < 0 ? x >= startX : x < endX; x += nextX)
+                for (int x = firstX; nextX < 0 ? x >= startX : x < endX; x += nextX)
                 {
-                    for (int z = classicZ; nextZ < 0 ? z >= startZ : z < endZ; z += nextZ)
+                    for (int z = firstZ; nextZ < 0 ? z >= startZ : z < endZ; z += nextZ)
                     {
                         byte currentBlock = Program.currentBlockMap3D.GetCubeValue(x, y, z);
 

@@ -252,11 +252,11 @@ namespace CubeEngines
         /// </summary>
         public void CreateQuads()
         {
-            // counterR becomes the first index and counterZ the third; each starts again at 0 for
+            // counterX becomes the first index and counterZ the third; each starts again at 0 for
             // every row and layer, and both wrap at 12. A map up to 12 * 16 = 192 blocks wide and
             // deep fills each slot once. counterY never wraps, so a map taller than 2 * 16 = 32
             // blocks throws an IndexOutOfRangeException here.
-            int counterR = 0;
+            int counterX = 0;
             int counterY = 0;
             int counterZ = 0;
 
@@ -266,17 +266,17 @@ namespace CubeEngines
                 counterZ = 0;
                 for ( int z = 0; z < Program.currentBlockMap3D.mapDepthZ; z += REGION_SIZE )
                 {
-                    counterR = 0;
+                    counterX = 0;
                     for ( int x = 0; x < Program.currentBlockMap3D.mapWidthX; x += REGION_SIZE )
                     {
                         // Create the quad in its startingPosition
-                        cubeQuads[counterR, counterY, counterZ] = new CubeQuad( x, z, y );
+                        cubeQuads[counterX, counterY, counterZ] = new CubeQuad( x, z, y );
 
-                        // Increment the counterR
-                        counterR++;
+                        // Increment the counterX
+                        counterX++;
 
                         // If we're out of range wrap the counters
-                        if (counterR >= 12) counterR = 0;
+                        if (counterX >= 12) counterX = 0;
                     }
 
                     // Increment the counterZ
@@ -310,9 +310,9 @@ namespace CubeEngines
             // The box starts 10 units below the selected block's world position on each axis and
             // spans 60 units. Regions it touches are rebuilt, so edits near region borders refresh
             // both neighbours.
-            Vector3 topCorner = new Vector3( position.X - 10, position.Y - 10, position.Z - 10 );
-            Vector3 bottomCorner = new Vector3( topCorner.X + 60, topCorner.Y + 60, topCorner.Z + 60 );
-            BoundingBox quadBox = new BoundingBox( topCorner, bottomCorner );
+            Vector3 minCorner = new Vector3( position.X - 10, position.Y - 10, position.Z - 10 );
+            Vector3 maxCorner = new Vector3( minCorner.X + 60, minCorner.Y + 60, minCorner.Z + 60 );
+            BoundingBox quadBox = new BoundingBox( minCorner, maxCorner );
 
             // Work out the x and z of the quad the camera is standing on just once
             int quadX = ( (int)player.playerPosition.X / Program.currentBlockMap3D.cubeSize ) / CubeQuadManager.REGION_SIZE;
@@ -325,37 +325,37 @@ namespace CubeEngines
             int maxQuadX = quadX + XZ_PLUS_MINUS;
             int maxQuadZ = quadZ + XZ_PLUS_MINUS;
 
-            // Work out the start and end points of the loops
-            int xStart = 1;
-            int zStart = 1;
-            int yStart = 1;
+            // Work out the directions of the loops
+            int xStep = 1;
+            int zStep = 1;
+            int yStep = 1;
 
             // The loop direction follows the sign of the player's facing. A negative component
             // walks that axis from index 11 down to 0, so the order of queued tasks and of the
             // draw list changes with where the player looks.
-            if ( player.playerDirection.Z < 0 ) zStart = -1;
-            if ( player.playerDirection.X < 0 ) xStart = -1;
+            if ( player.playerDirection.Z < 0 ) zStep = -1;
+            if ( player.playerDirection.X < 0 ) xStep = -1;
             // The height is a fixed world-space value and is not derived from REGION_SIZE or
             // cubeSize.
-            if ( player.camera.cameraPosition.Y > 640 ) yStart = -1; // 160 * 4
+            if ( player.camera.cameraPosition.Y > 640 ) yStep = -1; // 160 * 4
 
             int z = 0;
             int x = 0;
             int y = 0;
 
             // Set the quad index states around the camera to stay created or create them
-            if ( xStart < 0 ) x = 11; else x = 0;
-            if ( zStart < 0 ) z = 11; else z = 0;
+            if ( xStep < 0 ) x = 11; else x = 0;
+            if ( zStep < 0 ) z = 11; else z = 0;
             // Index 1 is the upper of the two Y layers. When the camera is above the height tested
             // earlier, the layers are walked from the top down.
-            if ( yStart < 0 ) y = 1; else y = 0;
+            if ( yStep < 0 ) y = 1; else y = 0;
 
             // Go through all of the region quads
-            for ( int yIndex = y; (yStart > 0 ? yIndex < 2 : yIndex >= 0); yIndex += yStart )
+            for ( int yIndex = y; (yStep > 0 ? yIndex < 2 : yIndex >= 0); yIndex += yStep )
             {
-                for ( int xIndex = x; (xStart > 0 ? xIndex < 12 : xIndex >= 0); xIndex += xStart )
+                for ( int xIndex = x; (xStep > 0 ? xIndex < 12 : xIndex >= 0); xIndex += xStep )
                 {
-                    for ( int zIndex = z; (zStart > 0 ? zIndex < 12 : zIndex >= 0); zIndex += zStart )
+                    for ( int zIndex = z; (zStep > 0 ? zIndex < 12 : zIndex >= 0); zIndex += zStep )
                     {
                         // The state is always read under lockStateChangeObject, because workers
                         // change it from other threads.
