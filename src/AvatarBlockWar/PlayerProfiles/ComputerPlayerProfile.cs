@@ -163,7 +163,7 @@ namespace AvatarBlockWar.PlayerProfiles
                 
                 // shoot on the target
                 isShooting = true;
-                playerModel.SetAnimation(7);
+                playerModel.SetAnimation((int)AnimationType.HoldsRifle);
             }
             else
             {
@@ -199,7 +199,7 @@ namespace AvatarBlockWar.PlayerProfiles
                         playerPosition += playerDirection * playerSpeed;
 
                         if (!isJumping)
-                            playerModel.SetAnimation(4);
+                            playerModel.SetAnimation((int)AnimationType.Walk);
                     }
 
                     walkStandCounter--;
@@ -245,7 +245,7 @@ namespace AvatarBlockWar.PlayerProfiles
                     isJumping = false;
                 }
 
-                playerModel.SetAnimation(5);
+                playerModel.SetAnimation((int)AnimationType.Jump);
             }
 
             UpdatePlayerRotation(angle);

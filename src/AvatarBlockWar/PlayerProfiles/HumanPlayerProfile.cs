@@ -30,7 +30,7 @@ namespace AvatarBlockWar.PlayerProfiles
         /// AimingCollisionWithCube sets it to +Y by default, and to another face only when the cell
         /// beyond that face is in the map and empty.
         /// </summary>
-        public Microsoft.Xna.Framework.Vector3 addBlockVector = Vector3.Zero;
+        public Vector3 addBlockVector = Vector3.Zero;
 
         public bool addBlocks = false;
         public bool removeBlocks = false;
@@ -63,9 +63,9 @@ namespace AvatarBlockWar.PlayerProfiles
 
         public CubeExplosionEffect cubeExplosionEffect;
         
-        public HumanPlayerProfile(byte playerId, string playerName, bool isSurvivor, Vector3 playerPosition, Vector3 playerDirection,
+        public HumanPlayerProfile(byte playerId, string playerName, bool isNative, Vector3 playerPosition, Vector3 playerDirection,
             Viewport viewPort, ContentManager content, GraphicsDevice graphicsDevice, Gamer gamer)
-            : base(playerId, playerName, isSurvivor, playerPosition, playerDirection)
+            : base(playerId, playerName, isNative, playerPosition, playerDirection)
         {
             this.viewPort = viewPort;
             previousMouseState = Mouse.GetState();
@@ -125,13 +125,13 @@ namespace AvatarBlockWar.PlayerProfiles
                 if (currentGamePadState.ThumbSticks.Left.Y > 0.25f || currentKeyboardState.IsKeyDown(Keys.W))
                 {
                     playerPosition += playerDirection * playerSpeed;
-                    animation = 4;
+                    animation = (byte)AnimationType.Walk;
                 }
 
                 if (currentGamePadState.ThumbSticks.Left.Y < -0.25f || currentKeyboardState.IsKeyDown(Keys.S))
                 {
                     playerPosition -= playerDirection * playerSpeed;
-                    animation = 4;
+                    animation = (byte)AnimationType.Walk;
                 }
                 #endregion
                 #region handle left and right movement
@@ -141,14 +141,14 @@ namespace AvatarBlockWar.PlayerProfiles
                     // along it and D moves against it.
                     Vector3 cross = Vector3.Cross(camera.cameraUp, playerDirection);
                     playerPosition += cross * playerSpeed;
-                    animation = 4;
+                    animation = (byte)AnimationType.Walk;
                 }
 
                 if (currentGamePadState.ThumbSticks.Left.X > 0.25f || currentKeyboardState.IsKeyDown(Keys.D))
                 {
                     Vector3 cross = Vector3.Cross(camera.cameraUp, playerDirection);
                     playerPosition -= cross * playerSpeed;
-                    animation = 4;
+                    animation = (byte)AnimationType.Walk;
                 }
                 #endregion
                 #region handle weapon selection
@@ -267,7 +267,7 @@ namespace AvatarBlockWar.PlayerProfiles
                     {
                         isJumping = false;
                     }
-                    animation = 5;
+                    animation = (byte)AnimationType.Jump;
                 }
                 #endregion
                 #region handle for freeflight camera settings
@@ -334,22 +334,22 @@ namespace AvatarBlockWar.PlayerProfiles
 
                 if (isShooting)
                 {
-                    // Shooting animations: 10 or 9 while walking and 8 or 7 while standing, for
-                    // the pistol and the rifles. The hammer never shoots, so it has no branch
+                    // Shooting animations: WalkAnd while walking and Holds while standing, for the
+                    // pistol and the rifles. The hammer never shoots, so it has no branch
                     // here.
-                    if (animation == 4) // walking
+                    if (animation == (byte)AnimationType.Walk) // walking
                     {
                         if (currentTool == (byte)Tools.Type.Pistol)
-                            playerModel.SetAnimation(10);
+                            playerModel.SetAnimation((int)AnimationType.WalkAndPistol);
                         else if (currentTool == (byte)Tools.Type.AssaultRifle || currentTool == (byte)Tools.Type.DestructionRifle)
-                            playerModel.SetAnimation(9);
+                            playerModel.SetAnimation((int)AnimationType.WalkAndRifle);
                     }
                     else // stand
                     {
                         if (currentTool == (byte)Tools.Type.Pistol)
-                            playerModel.SetAnimation(8);
+                            playerModel.SetAnimation((int)AnimationType.HoldsPistol);
                         else if (currentTool == (byte)Tools.Type.AssaultRifle || currentTool == (byte)Tools.Type.DestructionRifle)
-                            playerModel.SetAnimation(7);
+                            playerModel.SetAnimation((int)AnimationType.HoldsRifle);
                     }
                 }
                 else
@@ -390,7 +390,7 @@ namespace AvatarBlockWar.PlayerProfiles
                 {
                     isJumping = false;
                 }
-                animation = 5;
+                animation = (byte)AnimationType.Jump;
             }
             #endregion
 
@@ -443,10 +443,9 @@ namespace AvatarBlockWar.PlayerProfiles
                         Vector3 cameraDirection = playerDirection + new Vector3(0, lookUpDown, 0);
                         cameraDirection.Normalize();
 
-                        Vector3 addBlockPosition = Vector3.Zero;
-                        addBlockPosition = cameraPosition + cameraDirection * aimingCollisionDistanceCube;
+                        Vector3 addBlockPosition = cameraPosition + cameraDirection * aimingCollisionDistanceCube;
 
-                        this.tools[(byte)this.currentTool].playerShotEffect.AddParticles(20, addBlockPosition, Vector3.Zero);
+                        this.tools[this.currentTool].playerShotEffect.AddParticles(20, addBlockPosition, Vector3.Zero);
                     }
 
                     blockDelayCounter = blockDelayTime;
@@ -476,10 +475,9 @@ namespace AvatarBlockWar.PlayerProfiles
                             Vector3 cameraDirection = playerDirection + new Vector3(0, lookUpDown, 0);
                             cameraDirection.Normalize();
 
-                            Vector3 addBlockPosition = Vector3.Zero;
-                            addBlockPosition = cameraPosition + cameraDirection * aimingCollisionDistanceCube;
+                            Vector3 addBlockPosition = cameraPosition + cameraDirection * aimingCollisionDistanceCube;
 
-                            this.tools[(byte)this.currentTool].playerShotEffect.AddParticles(20, addBlockPosition, Vector3.Zero);
+                            this.tools[this.currentTool].playerShotEffect.AddParticles(20, addBlockPosition, Vector3.Zero);
                         }
 
                         blockDelayCounter = blockDelayTime;
@@ -514,7 +512,7 @@ namespace AvatarBlockWar.PlayerProfiles
         {
             aimingCollisionDistanceCube = float.MaxValue;
 
-            Vector3 cameraPosition = playerPosition + new Vector3(0, 50, 0) - playerDirection * 0f;
+            Vector3 cameraPosition = playerPosition + new Vector3(0, Camera.CAMERA_HEIGHT_OVER_FEETS, 0) - playerDirection * Camera.CAMERA_OFFSET;
 
             Vector3 cameraDirection = playerDirection + new Vector3(0, lookUpDown, 0);
             cameraDirection.Normalize();
@@ -530,7 +528,7 @@ namespace AvatarBlockWar.PlayerProfiles
 
             for (int i = 0; i < maxSteps; i++)
             {
-                cameraEnd += cameraDirection * 1f;
+                cameraEnd += cameraDirection;
 
                 // Casting to int cuts toward zero, so small negative coordinates land in cell 0.
                 // The clamps below keep every index inside the map.

@@ -246,14 +246,14 @@ namespace AvatarBlockWar.PlayerProfiles
                     // A hit must be nearer than the shooter's blocking cube and within range. The
                     // head is only tested when the ray misses the body, so a ray through both
                     // deals tool damage and not the fixed 40.
-                    if ((float)bodyCollision < p.aimingCollisionDistanceCube && bodyCollision < aimingCollisionDistancePlayer)
+                    if (bodyCollision < p.aimingCollisionDistanceCube && bodyCollision < aimingCollisionDistancePlayer)
                     {
                         health -= p.tools[p.currentTool].healthDamage;
                         gameLogic.audioManager.Play3DSound("hitByBullet", false, this);
                     }
                 }
                 else // Check for head collision
-                    if (headCollision != null && ((float)headCollision < p.aimingCollisionDistanceCube && headCollision < aimingCollisionDistancePlayer))
+                    if (headCollision != null && (headCollision < p.aimingCollisionDistanceCube && headCollision < aimingCollisionDistancePlayer))
                     {
                         health -= 40;
                         gameLogic.audioManager.Play3DSound("hitByBullet", false, this);
@@ -295,7 +295,7 @@ namespace AvatarBlockWar.PlayerProfiles
                 // to 0, while 0 and 1 stay, and nothing is hit while the aim hits no cube. The
                 // bullet is cleared even when nothing is removed, so each shot acts once.
                 if (p is HumanPlayerProfile)
-                    if (p.currentTool == 3) // Check if he is carrying the build block gun
+                    if (p.currentTool == (byte)Tools.Type.DestructionRifle) // Check if he is carrying the build block gun
                     {
                         HumanPlayerProfile profile = (HumanPlayerProfile)p;
 
@@ -314,7 +314,7 @@ namespace AvatarBlockWar.PlayerProfiles
                             // The gun sits 50 above the feet. The aim point follows the view
                             // direction, tilted by lookUpDown, out to the blocking-cube distance,
                             // and particles appear there.
-                            Vector3 bulletGun = profile.playerPosition - (profile.playerDirection * 0.0f) + new Vector3(0.0f, 50.0f, 0.0f); ;
+                            Vector3 bulletGun = profile.playerPosition - (Cameras.Camera.CAMERA_OFFSET * profile.playerDirection) + new Vector3(0.0f, Cameras.Camera.CAMERA_HEIGHT_OVER_FEETS, 0.0f);
                             Vector3 bulletAim = bulletGun + (profile.playerDirection + new Vector3(0.0f, profile.lookUpDown, 0.0f)) * profile.aimingCollisionDistanceCube;
 
                             // Add Particle effects
@@ -389,15 +389,15 @@ namespace AvatarBlockWar.PlayerProfiles
             if (iMaxZ > blockMap3D.mapDepthZ) iMaxZ = blockMap3D.mapDepthZ;
             if (iMaxY > blockMap3D.mapHeightY) iMaxY = blockMap3D.mapHeightY;
 
-            for (Int32 beamY = iMinY; beamY < iMaxY; beamY++)
+            for (Int32 y = iMinY; y < iMaxY; y++)
             {
                 for (Int32 z = iMinZ; z < iMaxZ; z++)
                 {
                     for (Int32 x = iMinX; x < iMaxX; x++)
                     {
-                        if (blockMap3D.GetCubeValue(x, beamY, z) != 0)
+                        if (blockMap3D.GetCubeValue(x, y, z) != 0)
                         {
-                            Vector3 spot = new Vector3((Single)(x * blockMap3D.cubeSize), (Single)(beamY * blockMap3D.cubeSize), (Single)(z * blockMap3D.cubeSize));
+                            Vector3 spot = new Vector3(x * blockMap3D.cubeSize, y * blockMap3D.cubeSize, z * blockMap3D.cubeSize);
                             BoundingBox box3D = new BoundingBox(spot, new Vector3(spot.X + blockMap3D.cubeSize, spot.Y + blockMap3D.cubeSize, spot.Z + blockMap3D.cubeSize));
                             spots.Add(box3D);
                         }

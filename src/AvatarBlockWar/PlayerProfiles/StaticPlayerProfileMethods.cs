@@ -20,42 +20,40 @@ namespace AvatarBlockWar.PlayerProfiles
         /// <param name="isNative">The player spawns at the native base.</param>
         public static Vector3 getRandomStartPosition(bool isNative)
         {
-            Vector3 startPosition = Vector3.Zero;
-
             // A new Random per call. On .NET each one takes its own random seed, not the clock,
             // so two calls within the same tick still give different positions.
             Random myRandom = new Random();
 
-            int start_h_x = 0;
-            int start_h_z = 0;
+            int startX = 0;
+            int startZ = 0;
             // Largest start coordinate in world units, one cell short of the edge: 192 cells of 40
             // units give 7640.
             int maxmapWidthX = Program.currentBlockMap3D.mapWidthX * Program.currentBlockMap3D.cubeSize - Program.currentBlockMap3D.cubeSize;
             int maxmapDepthZ = Program.currentBlockMap3D.mapDepthZ * Program.currentBlockMap3D.cubeSize - Program.currentBlockMap3D.cubeSize;
             int maxmapHeightY = Program.currentBlockMap3D.mapHeightY * Program.currentBlockMap3D.cubeSize;
 
-            int maxIterHx = maxmapWidthX / 2;
-            int maxIterHz = maxmapDepthZ / 2;
+            int halfMapWidthX = maxmapWidthX / 2;
+            int halfMapDepthZ = maxmapDepthZ / 2;
 
             // Native players start in the near half and others in the far half. With 7640 and a
             // half of 3820, native x falls in [40, 3860) and other x in [3820, 7640), so the
             // ranges overlap slightly.
             if (isNative)
             {
-                start_h_x = (int)(myRandom.NextDouble() * maxIterHx) + Program.currentBlockMap3D.cubeSize;
-                start_h_z = (int)(myRandom.NextDouble() * maxIterHz) + Program.currentBlockMap3D.cubeSize;
+                startX = (int)(myRandom.NextDouble() * halfMapWidthX) + Program.currentBlockMap3D.cubeSize;
+                startZ = (int)(myRandom.NextDouble() * halfMapDepthZ) + Program.currentBlockMap3D.cubeSize;
             }
             else
             {
-                start_h_x = (int)(myRandom.NextDouble() * maxIterHx) + (maxmapWidthX - maxIterHx);
-                start_h_z = (int)(myRandom.NextDouble() * maxIterHz) + (maxmapDepthZ - maxIterHz);
+                startX = (int)(myRandom.NextDouble() * halfMapWidthX) + (maxmapWidthX - halfMapWidthX);
+                startZ = (int)(myRandom.NextDouble() * halfMapDepthZ) + (maxmapDepthZ - halfMapDepthZ);
             }
 
             // Probe from 20 units above the top, stepping down 40 units per pass; each pass covers
             // exactly one layer only when cubeSize is 40.
             int maxIterY = (maxmapHeightY + 20) / Program.currentBlockMap3D.cubeSize;
 
-            Vector3 testVector = new Vector3(start_h_x, maxmapHeightY + 20, start_h_z);
+            Vector3 testVector = new Vector3(startX, maxmapHeightY + 20, startZ);
             for (int h = 0; h < maxIterY; h++)
             {
                 testVector.Y -= 40;
@@ -85,8 +83,7 @@ namespace AvatarBlockWar.PlayerProfiles
                     break;
                 }
             }
-            startPosition = new Vector3(start_h_x, testVector.Y, start_h_z);
-            return startPosition;
+            return new Vector3(startX, testVector.Y, startZ);
         }
 
         #region Bullet shooting
@@ -107,15 +104,15 @@ namespace AvatarBlockWar.PlayerProfiles
 
                 player.bullet = new Bullet(pos, dir);
                 // shotDelay is in milliseconds, matching the countdown below.
-                player.shotDelayCounter = player.tools[(int)player.currentTool].shotDelay;
+                player.shotDelayCounter = player.tools[player.currentTool].shotDelay;
                 // Only the local player sees the own-shot effect; the enemy effect is added for
                 // every shot.
                 if (localGamer)
                 {
-                    (player.tools[(int)player.currentTool].playerShotEffect).AddParticles(10, Vector3.Zero, player.playerDirection);
+                    player.tools[player.currentTool].playerShotEffect.AddParticles(10, Vector3.Zero, player.playerDirection);
                 }
-                (player.tools[(int)player.currentTool].enemyShotEffect).AddParticles(10, Vector3.Zero, player.playerDirection);
-                player.tools[(int)player.currentTool].PlayShotSound(audioManager,player);
+                player.tools[player.currentTool].enemyShotEffect.AddParticles(10, Vector3.Zero, player.playerDirection);
+                player.tools[player.currentTool].PlayShotSound(audioManager,player);
             }
             else
             {
