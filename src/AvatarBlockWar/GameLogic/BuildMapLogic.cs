@@ -105,7 +105,7 @@ namespace AvatarBlockWar.GameLogic
 
             #region Manage Bullets
 
-            StaticPlayerProfileMethods.AddBullet(gameTime, currentPlayer, currentPlayer.lookUpDown, new Vector3(0, 50, 0), audioManager, true);
+            StaticPlayerProfileMethods.AddBullet(gameTime, currentPlayer, currentPlayer.lookUpDown, new Vector3(0, Cameras.Camera.CAMERA_HEIGHT_OVER_FEETS, 0), audioManager, true);
 
             #endregion
         }
@@ -125,8 +125,7 @@ namespace AvatarBlockWar.GameLogic
 
         public override void Draw(GameTime gameTime, ScreenManager screenManager)
         {
-            // (100, 149, 237) is the same colour as Color.CornflowerBlue.
-            screenManager.GraphicsDevice.Clear(new Color(100, 149, 237));
+            screenManager.GraphicsDevice.Clear(Color.CornflowerBlue);
 
             HumanPlayerProfile singlePlayer = singleGamer.Tag as HumanPlayerProfile;
 
@@ -138,16 +137,16 @@ namespace AvatarBlockWar.GameLogic
                 singlePlayer.cubeEngine.DrawSolidCubes(screenManager.GraphicsDevice, singlePlayer.camera.view, singlePlayer.camera.projection);
             if (Program.currentBlockMap3D != null)
                 singlePlayer.cubeEngine.DrawTransparentCubes(screenManager.GraphicsDevice, singlePlayer.camera.view, singlePlayer.camera.projection);
-            if (singlePlayer.currentTool == 0)
+            if (singlePlayer.currentTool == (byte)Tools.Type.Hammer)
             {
                 // selectedBlock is in block units, and multiplying by cubeSize gives world units.
                 // For example, block (3, 1, 2) with cubeSize 2 lands at (6, 2, 4).
-                Vector3 selectionPosition = singlePlayer.cubeSelectionMenu.selectedBlock * (float)Program.currentBlockMap3D.cubeSize;
+                Vector3 selectionPosition = singlePlayer.cubeSelectionMenu.selectedBlock * Program.currentBlockMap3D.cubeSize;
                 DrawSelectionCube(screenManager.GraphicsDevice, selectionPosition, singlePlayer.camera.view, singlePlayer.camera.projection);
             }
 
 
-            singlePlayer.tools[(int)singlePlayer.currentTool].DrawTool(singlePlayer.camera.view, singlePlayer.camera.projection);
+            singlePlayer.tools[singlePlayer.currentTool].DrawTool(singlePlayer.camera.view, singlePlayer.camera.projection);
 
             // Inverting the view gives the camera's world matrix. Its translation is moved 10
             // forward, 2 right and 0.5 down, which is where every tool except tool 0 draws its
@@ -156,7 +155,7 @@ namespace AvatarBlockWar.GameLogic
             temporaryView.Translation += temporaryView.Forward * 10 + temporaryView.Right * 2 + temporaryView.Up * -.5f;
             for (byte i = 0; i < singlePlayer.tools.Length; i++)
             {
-                if (i == 0)
+                if (i == (byte)Tools.Type.Hammer)
                     singlePlayer.tools[i].playerShotEffect.DrawEffect(gameTime, singlePlayer.camera.view, singlePlayer.camera.projection);
                 else
                     singlePlayer.tools[i].playerShotEffect.DrawEffect(gameTime, singlePlayer.camera.view, singlePlayer.camera.projection, temporaryView.Translation);

@@ -202,7 +202,7 @@ namespace AvatarBlockWar.GameLogic
         public virtual void DrawMinimap(SpriteBatch spriteBatch, Vector3 playerPosition, Vector3 playerDirection)
         {
             // Draw minimap background.
-            spriteBatch.Draw(minimapTexture, new Rectangle(X_OFFSET, 520, X_OFFSET, X_OFFSET), null, new Color(70, 70, 70, 10), 0.0f, new Vector2(0, 0), SpriteEffects.None, 0.0f);
+            spriteBatch.Draw(minimapTexture, new Rectangle(X_OFFSET, 520, X_OFFSET, X_OFFSET), null, new Color(70, 70, 70, 10), 0.0f, Vector2.Zero, SpriteEffects.None, 0.0f);
 
             // Draw red player arrow inside minimap.
             int xCurrent = (int)(playerPosition.X / 60);
@@ -210,8 +210,8 @@ namespace AvatarBlockWar.GameLogic
 
             // The distance from 128 is mirrored into the map. For example, xCurrent 10 gives |10 -
             // 128| = 118, so the arrow is drawn at x = 128 + 118 = 246.
-            int absolupdt_xMinimap = Math.Abs(xCurrent - X_OFFSET);
-            int updt_yMinimap = Math.Abs(yCurrent - X_OFFSET);
+            int minimapX = Math.Abs(xCurrent - X_OFFSET);
+            int minimapY = Math.Abs(yCurrent - X_OFFSET);
 
             // This is the vector perpendicular to the facing direction, on the ground plane. Its
             // dot with +Z tells which side of +Z the player faces.
@@ -228,7 +228,7 @@ namespace AvatarBlockWar.GameLogic
         
             // The origin (8, 8) rotates the arrow about that point of its texture. The rotation is
             // negated to match screen-space direction.
-            spriteBatch.Draw(arrowTexture, new Vector2(X_OFFSET + absolupdt_xMinimap, 520 + updt_yMinimap), null, Microsoft.Xna.Framework.Color.White, -theta, new Vector2(8, 8), 1, SpriteEffects.None, 0);
+            spriteBatch.Draw(arrowTexture, new Vector2(X_OFFSET + minimapX, 520 + minimapY), null, Color.White, -theta, new Vector2(8, 8), 1, SpriteEffects.None, 0);
         }
 
         /// <summary>
@@ -241,10 +241,10 @@ namespace AvatarBlockWar.GameLogic
         public virtual void DrawSelectionCube(GraphicsDevice graphicsDevice, Vector3 minPosition, Matrix view, Matrix projection)
         {
             // Create selectionCube postition and set it to be a little bigger than cubeSize.
-            float updt_cubeSize = Program.currentBlockMap3D.cubeSize / 2;
-            Vector3 cubePosition = new Vector3(minPosition.X + updt_cubeSize, minPosition.Y + updt_cubeSize, minPosition.Z + updt_cubeSize);
+            float halfCubeSize = Program.currentBlockMap3D.cubeSize / 2;
+            Vector3 cubePosition = new Vector3(minPosition.X + halfCubeSize, minPosition.Y + halfCubeSize, minPosition.Z + halfCubeSize);
             // The extra 0.1 makes the highlight slightly larger than the block it surrounds.
-            Matrix worldMatrix = Matrix.CreateScale((updt_cubeSize + 0.1f)) * Matrix.CreateTranslation(cubePosition);
+            Matrix worldMatrix = Matrix.CreateScale(halfCubeSize + 0.1f) * Matrix.CreateTranslation(cubePosition);
 
             // Non-premultiplied blending lets the cube's alpha show the block behind it. The
             // default depth state keeps it hidden behind nearer geometry.

@@ -168,7 +168,7 @@ namespace AvatarBlockWar.GameLogic
                     continue;
 
                 if (gamerProfile is HumanPlayerProfile)
-                    StaticPlayerProfileMethods.AddBullet(gameTime, gamerProfile, gamerProfile.lookUpDown, new Vector3(0, 50, 0), audioManager, true);
+                    StaticPlayerProfileMethods.AddBullet(gameTime, gamerProfile, gamerProfile.lookUpDown, new Vector3(0, Cameras.Camera.CAMERA_HEIGHT_OVER_FEETS, 0), audioManager, true);
                 else if (gamerProfile is ComputerPlayerProfile)
                     StaticPlayerProfileMethods.AddBullet(gameTime, gamerProfile, gamerProfile.lookUpDown, 
                         new Vector3(0, 38, 0), audioManager, false);
@@ -267,7 +267,7 @@ namespace AvatarBlockWar.GameLogic
         public override void Draw(GameTime gameTime, ScreenManager screenManager)
         {
             // Clear graphics
-            screenManager.GraphicsDevice.Clear(new Color(100, 149, 237, 255));
+            screenManager.GraphicsDevice.Clear(Color.CornflowerBlue);
 
             foreach (LocalNetworkGamer localGamer in networkSession.LocalGamers)
             {
@@ -291,20 +291,18 @@ namespace AvatarBlockWar.GameLogic
 
                     HumanPlayerProfile everyPlayerProfile = localNetworkGamer.Tag as HumanPlayerProfile;
 
-                    everyPlayerProfile.playerModel.DrawAvatar(everyPlayerProfile.tools[(byte)everyPlayerProfile.currentTool],
+                    everyPlayerProfile.playerModel.DrawAvatar(everyPlayerProfile.tools[everyPlayerProfile.currentTool],
                         gamerProfile.camera.view, gamerProfile.camera.projection);
                 }
 
                 // draw each computer Avatar
                 foreach (ComputerPlayerProfile computerProfile in computerPlayerProfiles)
                 {
-                    ComputerPlayerProfile compPlayerProfile = computerProfile as ComputerPlayerProfile;
-
                     // check distance and if "close enough" just draw
-                    Vector3 positionDiff = compPlayerProfile.playerPosition - gamerProfile.playerPosition;
+                    Vector3 positionDiff = computerProfile.playerPosition - gamerProfile.playerPosition;
                     float distanceBetweenPositions = positionDiff.Length();
 
-                    Vector3 playerPositionCenter = compPlayerProfile.playerPosition;
+                    Vector3 playerPositionCenter = computerProfile.playerPosition;
                     // The box around a computer avatar is 20 units wide and deep and 50 units
                     // tall, measured up from its feet.
                     BoundingBox computerBoundBox = new BoundingBox(new Vector3(playerPositionCenter.X - 10, playerPositionCenter.Y, playerPositionCenter.Z - 10),
@@ -313,7 +311,7 @@ namespace AvatarBlockWar.GameLogic
                     // A computer avatar is drawn only when its box touches the frustum and it is
                     // closer than 960 units.
                     if (cameraFrustum.Contains(computerBoundBox) != ContainmentType.Disjoint && distanceBetweenPositions < 960f)
-                        compPlayerProfile.playerModel.DrawAvatar(compPlayerProfile.tools[(byte)compPlayerProfile.currentTool],
+                        computerProfile.playerModel.DrawAvatar(computerProfile.tools[computerProfile.currentTool],
                             gamerProfile.camera.view, gamerProfile.camera.projection);
                 }
 
@@ -325,7 +323,7 @@ namespace AvatarBlockWar.GameLogic
                 #region Draw Selection Cube
                 // Tool 0 is the one that shows the block selection cube. The selected block is
                 // stored in grid units and is scaled by cubeSize into world space.
-                if ((byte)gamerProfile.currentTool == 0)
+                if (gamerProfile.currentTool == (byte)Tools.Type.Hammer)
                 {
                     Vector3 selectedBlock = gamerProfile.cubeSelectionMenu.selectedBlock * Program.currentBlockMap3D.cubeSize;
                     DrawSelectionCube(screenManager.GraphicsDevice, 
@@ -333,7 +331,7 @@ namespace AvatarBlockWar.GameLogic
                 }
                 #endregion
 
-                gamerProfile.tools[(byte)gamerProfile.currentTool].DrawTool(gamerProfile.camera.view, gamerProfile.camera.projection);
+                gamerProfile.tools[gamerProfile.currentTool].DrawTool(gamerProfile.camera.view, gamerProfile.camera.projection);
 
                 Matrix inversViewMatrix = Matrix.Invert(gamerProfile.camera.view);
                 // This point sits 10 units in front of the camera, 2 units to the right and 0.5
@@ -345,7 +343,7 @@ namespace AvatarBlockWar.GameLogic
                 for (byte i = 0; i < gamerProfile.tools.Length; i++)
                 {
                     // for players own shooting effects
-                    if (i == 0)
+                    if (i == (byte)Tools.Type.Hammer)
                         gamerProfile.tools[i].playerShotEffect.DrawEffect(gameTime, gamerProfile.camera.view, gamerProfile.camera.projection);
                     else
                         gamerProfile.tools[i].playerShotEffect.DrawEffect(gameTime, gamerProfile.camera.view, gamerProfile.camera.projection, inversViewMatrix.Translation);
@@ -355,7 +353,7 @@ namespace AvatarBlockWar.GameLogic
                 #region Draw Computer particle effects
                 // Each computer's shot effect is drawn only for its current tool.
                 foreach (ComputerPlayerProfile compProfile in computerPlayerProfiles)
-                    compProfile.tools[(byte)compProfile.currentTool].enemyShotEffect.DrawEffect(
+                    compProfile.tools[compProfile.currentTool].enemyShotEffect.DrawEffect(
                         gameTime, gamerProfile.camera.view, gamerProfile.camera.projection, compProfile);
                 #endregion
 
@@ -400,23 +398,23 @@ namespace AvatarBlockWar.GameLogic
                     string localPlayerGamerTag = gamerProfile.isNative ? "Native" : "Settler";
                     localPlayerGamerTag += ", health: " + gamerProfile.health + " %";
                     spriteBatch.DrawString(gameFont, localPlayerGamerTag,
-                        new Vector2(128, 72), Color.White);
+                        new Vector2(X_OFFSET, Y_OFFSET), Color.White);
 
                     string infoString = "K: " + gamerProfile.kills + ", D: " + gamerProfile.deaths;
                     spriteBatch.DrawString(gameFont, infoString, 
-                        new Vector2(128, 92), Color.White);
+                        new Vector2(X_OFFSET, Y_OFFSET + 20), Color.White);
 
                     #region GameScore
                     string NumberOfLivesleftString = "Natives: " + numberOfNativeLives;
                     spriteBatch.DrawString(gameFont, NumberOfLivesleftString,
-                        new Vector2(gamerProfile.viewPort.Width - gameFont.MeasureString(NumberOfLivesleftString).X * 1.0f
-                        - 128, 72), Color.White, 0, Vector2.Zero, 1.0f, 
+                        new Vector2(gamerProfile.viewPort.Width - gameFont.MeasureString(NumberOfLivesleftString).X
+                        - X_OFFSET, Y_OFFSET), Color.White, 0, Vector2.Zero, 1.0f, 
                         SpriteEffects.None, 0);
 
                     NumberOfLivesleftString = "Settlers: " + numberOfSettlerLives;
                     spriteBatch.DrawString(gameFont, NumberOfLivesleftString,
-                        new Vector2(gamerProfile.viewPort.Width - gameFont.MeasureString(NumberOfLivesleftString).X * 1.0f
-                        - 128, 92), Color.White, 0, Vector2.Zero, 1.0f, 
+                        new Vector2(gamerProfile.viewPort.Width - gameFont.MeasureString(NumberOfLivesleftString).X
+                        - X_OFFSET, Y_OFFSET + 20), Color.White, 0, Vector2.Zero, 1.0f, 
                         SpriteEffects.None, 0);
                     #endregion 
 
@@ -437,27 +435,26 @@ namespace AvatarBlockWar.GameLogic
                     string deadPlayerIs = "You were disabled by " + gamerProfile.killedByGamerTag;
                     // spawnCountDown is divided by 1000 to show it in seconds.
                     string NumberOfSecondsToSpawn = "Respawn in " + gamerProfile.spawnCountDown / 1000 + " seconds";
-                    SpriteFont spriteFont = gameFont;
                     // The text is centred in this player's viewport by using half its measured
                     // size as the draw origin.
                     Vector2 origin = new Vector2(gamerProfile.viewPort.Width/2, gamerProfile.viewPort.Height/2);
-                    Vector2 vector = spriteFont.MeasureString(deadPlayerIs) / 2f;
-                    Color color = new Color(1f, 1f, 1f);
-                    float SomeFLoat = 1.25f;
+                    Vector2 vector = gameFont.MeasureString(deadPlayerIs) / 2f;
+                    Color color = Color.White;
+                    float textScale = 1.25f;
 
                     // Each line is drawn twice. A grey copy offset by one pixel goes first as a
                     // drop shadow, then the white text on top.
-                    spriteBatch.DrawString(spriteFont, deadPlayerIs, origin + new Vector2(1f, 1f), new Color(0.7f, 0.7f, 0.7f), 0,
-                         vector, SomeFLoat, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(spriteFont, deadPlayerIs, origin, color, 0,
-                        vector, SomeFLoat, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(gameFont, deadPlayerIs, origin + new Vector2(1f, 1f), new Color(0.7f, 0.7f, 0.7f), 0,
+                         vector, textScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(gameFont, deadPlayerIs, origin, color, 0,
+                        vector, textScale, SpriteEffects.None, 0);
 
                     // The respawn line sits 40 pixels below the first line, using the same shadow
                     // offset.
-                    spriteBatch.DrawString(spriteFont, NumberOfSecondsToSpawn, origin + new Vector2(1, 41), new Color(0.7f, 0.7f, 0.7f),
-                        0, spriteFont.MeasureString(NumberOfSecondsToSpawn) / 2f, SomeFLoat, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(spriteFont, NumberOfSecondsToSpawn, origin + new Vector2(0, 40), color,
-                        0, spriteFont.MeasureString(NumberOfSecondsToSpawn) / 2f, SomeFLoat, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(gameFont, NumberOfSecondsToSpawn, origin + new Vector2(1, 41), new Color(0.7f, 0.7f, 0.7f),
+                        0, gameFont.MeasureString(NumberOfSecondsToSpawn) / 2f, textScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(gameFont, NumberOfSecondsToSpawn, origin + new Vector2(0, 40), color,
+                        0, gameFont.MeasureString(NumberOfSecondsToSpawn) / 2f, textScale, SpriteEffects.None, 0);
 
                     spriteBatch.End();
                 }

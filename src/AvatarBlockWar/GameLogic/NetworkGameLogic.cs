@@ -156,10 +156,10 @@ namespace AvatarBlockWar.GameLogic
 
                 if (gamer is LocalNetworkGamer)
                     StaticPlayerProfileMethods.AddBullet(gameTime, humanPlayer, humanPlayer.lookUpDown, 
-                        new Vector3(0.0f, 50.0f, 0.0f), audioManager, true);
+                        new Vector3(0.0f, Cameras.Camera.CAMERA_HEIGHT_OVER_FEETS, 0.0f), audioManager, true);
                 else
                     StaticPlayerProfileMethods.AddBullet(gameTime, humanPlayer, humanPlayer.lookUpDown, 
-                        new Vector3(0.0f, 50.0f, 0.0f), audioManager, false);
+                        new Vector3(0.0f, Cameras.Camera.CAMERA_HEIGHT_OVER_FEETS, 0.0f), audioManager, false);
             }
 
             foreach (NetworkGamer gamer in networkSession.AllGamers)
@@ -201,7 +201,7 @@ namespace AvatarBlockWar.GameLogic
 
         public override void Draw(GameTime gameTime, ScreenManager screenManager)
         {
-            screenManager.GraphicsDevice.Clear(new Color(100, 149, 237)); //cornflower blue
+            screenManager.GraphicsDevice.Clear(Color.CornflowerBlue);
 
             foreach (LocalNetworkGamer gamer in networkSession.LocalGamers)
             {
@@ -238,7 +238,7 @@ namespace AvatarBlockWar.GameLogic
                     local.cubeEngine.DrawTransparentCubes(screenManager.GraphicsDevice, 
                         local.camera.view, local.camera.projection);
 
-                if (local.currentTool == 0)
+                if (local.currentTool == (byte)Tools.Type.Hammer)
                 {
                     Vector3 cubePos = local.cubeSelectionMenu.selectedBlock *
                         Program.currentBlockMap3D.cubeSize;
@@ -248,14 +248,13 @@ namespace AvatarBlockWar.GameLogic
 
                 local.tools[local.currentTool].DrawTool(local.camera.view, local.camera.projection);
 
-                Matrix invertedView;
-                invertedView = Matrix.Invert(local.camera.view);
+                Matrix invertedView = Matrix.Invert(local.camera.view);
                 invertedView.Translation += invertedView.Forward * 10f + invertedView.Right * 2f + invertedView.Up * -0.5f;
 
 
                 for (byte i = 0; i < local.tools.Length; i++)
                 {
-                    if (i == 0)
+                    if (i == (byte)Tools.Type.Hammer)
                         local.tools[i].playerShotEffect.DrawEffect(gameTime, local.camera.view,
                             local.camera.projection);
                     else
@@ -313,22 +312,21 @@ namespace AvatarBlockWar.GameLogic
                         crosshairTexture.Width / 2, local.viewPort.Height / 2 - 
                         crosshairTexture.Height / 2), Color.White);
 
-                    string info = "";
-                    info = local.isNative ? "Native" : "Settler";
+                    string info = local.isNative ? "Native" : "Settler";
                     info += ", health: " + local.health + " %";
-                    spriteBatch.DrawString(gameFont, info, new Vector2(128, 72), Color.White);
+                    spriteBatch.DrawString(gameFont, info, new Vector2(X_OFFSET, Y_OFFSET), Color.White);
 
                     info = "K: " + local.kills + ", D: " + local.deaths;
-                    spriteBatch.DrawString(gameFont, info, new Vector2(128, 92), Color.White);
+                    spriteBatch.DrawString(gameFont, info, new Vector2(X_OFFSET, Y_OFFSET + 20), Color.White);
 
 
                     info = "Natives: " + numberOfNativeLives.ToString();
                     spriteBatch.DrawString(gameFont, info, new Vector2(local.viewPort.Width -
-                        gameFont.MeasureString(info).X * 1f - 128, 72),
+                        gameFont.MeasureString(info).X - X_OFFSET, Y_OFFSET),
                         Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
                     info = "Settlers: " + numberOfSettlerLives.ToString();
                     spriteBatch.DrawString(gameFont, info, new Vector2(local.viewPort.Width -
-                        gameFont.MeasureString(info).X * 1f - 128, 92),
+                        gameFont.MeasureString(info).X - X_OFFSET, Y_OFFSET + 20),
                         Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 
                     DrawMinimap(spriteBatch, local.playerPosition, local.playerDirection);
@@ -345,23 +343,22 @@ namespace AvatarBlockWar.GameLogic
                         spriteBatch.Begin();
                   
                         string message = "You were disabled by " + local.killedByGamerTag;
-                        string gamerTag = "Respawn in " + (local.spawnCountDown / 1000) + " seconds";
-                        SpriteFont font = gameFont;
+                        string respawnMessage = "Respawn in " + (local.spawnCountDown / 1000) + " seconds";
                         Vector2 position = new Vector2(local.viewPort.Width / 2,
                             local.viewPort.Height / 2);
-                        Vector2 origin = font.MeasureString(message) / 2;
-                        Color color = new Color(255, 255, 255);
+                        Vector2 origin = gameFont.MeasureString(message) / 2;
+                        Color color = Color.White;
                         float scale = 1.25f;
-                        spriteBatch.DrawString(font, message, position + new Vector2(1.0f, 1.0f), 
+                        spriteBatch.DrawString(gameFont, message, position + new Vector2(1.0f, 1.0f), 
                             new Color(178, 178, 178), 
                             0.0f, origin, scale, SpriteEffects.None, 0f);
-                        spriteBatch.DrawString(font, message, position, color, 0.0f, origin, scale,
+                        spriteBatch.DrawString(gameFont, message, position, color, 0.0f, origin, scale,
                             SpriteEffects.None, 0.0f);
-                        spriteBatch.DrawString(font, gamerTag, position + new Vector2(1.0f, 41.0f), 
+                        spriteBatch.DrawString(gameFont, respawnMessage, position + new Vector2(1.0f, 41.0f), 
                             new Color(178, 178, 178), 0.0f,
-                            font.MeasureString(gamerTag) / 2, scale, SpriteEffects.None, 0.0f);
-                        spriteBatch.DrawString(font, gamerTag, position + new Vector2(0.0f, 40.0f), color, 0.0f,
-                            font.MeasureString(gamerTag) / 2, scale, SpriteEffects.None, 0.0f);
+                            gameFont.MeasureString(respawnMessage) / 2, scale, SpriteEffects.None, 0.0f);
+                        spriteBatch.DrawString(gameFont, respawnMessage, position + new Vector2(0.0f, 40.0f), color, 0.0f,
+                            gameFont.MeasureString(respawnMessage) / 2, scale, SpriteEffects.None, 0.0f);
 
                         spriteBatch.End();
                     }
@@ -428,8 +425,7 @@ namespace AvatarBlockWar.GameLogic
         {
             HumanPlayerProfile humanPlayer = gamer.Tag as HumanPlayerProfile;
 
-            byte test = (byte)ServerNetworkDataTypes.PositionData;           
-            packetWriter.Write(test);
+            packetWriter.Write((byte)ServerNetworkDataTypes.PositionData);
             packetWriter.Write(humanPlayer.playerId);
             packetWriter.Write(humanPlayer.playerPosition);
             packetWriter.Write(humanPlayer.playerDirection);
@@ -452,8 +448,7 @@ namespace AvatarBlockWar.GameLogic
 
         void SendLivesDataToClients()
         {
-            byte test = (byte)ServerNetworkDataTypes.LivesData;
-            packetWriter.Write(test);
+            packetWriter.Write((byte)ServerNetworkDataTypes.LivesData);
             packetWriter.Write(numberOfNativeLives);
             packetWriter.Write(numberOfSettlerLives);
             LocalNetworkGamer server = (LocalNetworkGamer)networkSession.Host;
@@ -522,7 +517,7 @@ namespace AvatarBlockWar.GameLogic
                         short kills = packetReader.ReadInt16();
                         short deaths = packetReader.ReadInt16();
 
-                        if (receiver.Id != ((LocalNetworkGamer)gamer).Id && health < humanPlayer.health)
+                        if (receiver.Id != gamer.Id && health < humanPlayer.health)
                         {
                             Vector3 position;
                             if (health > 0)
