@@ -140,10 +140,9 @@ namespace AvatarBlockWar.Screens.GameScreens
             spriteBatch.DrawString(font, message, new Vector2(X_OFFSET + 1, Y_OFFSET + 1), menuColor, 0, Vector2.Zero, 2f, SpriteEffects.None, 0);
             spriteBatch.DrawString(font, message, new Vector2(X_OFFSET, Y_OFFSET), menuColor, 0, Vector2.Zero, 2f, SpriteEffects.None, 0);
             
-            // vertOffset is horizontal: the second column starts one column width (512) to the
-            // right, at x = 640. vertOffset1 and vertOffset2 are each column's row y offsets,
-            // which step by 25.
-            int vertOffset = 512;
+            // The second column starts one column width (512) to the right, at x = 640. vertOffset1
+            // and vertOffset2 are each column's row y offsets, which step by 25.
+            int columnOffset = 512;
             int vertOffset1 = 25;
             int vertOffset2 = 25;
             spriteBatch.Draw(borderTexture, new Rectangle(X_OFFSET, 175, 512, 32), Color.White);
@@ -156,11 +155,11 @@ namespace AvatarBlockWar.Screens.GameScreens
             if (players.Count > 8)
             {
                 // Draw Border
-                spriteBatch.Draw(borderTexture, new Rectangle(X_OFFSET + vertOffset, 175, 512, 32), Color.White);
-                spriteBatch.DrawString(font, "# Player", new Vector2(X_OFFSET + vertOffset, 175), menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-                spriteBatch.DrawString(font, "Origin", new Vector2(X_OFFSET + vertOffset + 250, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(font, "K", new Vector2(X_OFFSET + vertOffset + 392, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(font, "D", new Vector2(X_OFFSET + vertOffset + 452, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(borderTexture, new Rectangle(X_OFFSET + columnOffset, 175, 512, 32), Color.White);
+                spriteBatch.DrawString(font, "# Player", new Vector2(X_OFFSET + columnOffset, 175), menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, "Origin", new Vector2(X_OFFSET + columnOffset + 250, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, "K", new Vector2(X_OFFSET + columnOffset + 392, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, "D", new Vector2(X_OFFSET + columnOffset + 452, 175), menuColor, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
             }
             
             for (int i = 0; i < players.Count; i++)
@@ -182,10 +181,10 @@ namespace AvatarBlockWar.Screens.GameScreens
                 }
                 else
                 {
-                    spriteBatch.DrawString(font, name, new Vector2(X_OFFSET + vertOffset, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, origin, new Vector2(X_OFFSET + vertOffset + 250, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, kills, new Vector2(X_OFFSET + vertOffset + 392, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
-                    spriteBatch.DrawString(font, deaths, new Vector2(X_OFFSET + vertOffset + 452, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, name, new Vector2(X_OFFSET + columnOffset, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, origin, new Vector2(X_OFFSET + columnOffset + 250, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, kills, new Vector2(X_OFFSET + columnOffset + 392, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, deaths, new Vector2(X_OFFSET + columnOffset + 452, 175 + 7 + vertOffset2), menuColor, 0, Vector2.Zero, scoreScale, SpriteEffects.None, 0);
                     vertOffset2 += 25;
                 }
             }
@@ -201,7 +200,7 @@ namespace AvatarBlockWar.Screens.GameScreens
             // The A button goes 5 px past where the leave text would end if it started at x 200.
             // For example, if the leave text measures 150 px, the button is at 355 and its label
             // is at 395.
-            float XButtonOffset = buttonOffset + (font.MeasureString(leaveMessage).X) * messageScale + 5;
+            float aButtonOffset = buttonOffset + (font.MeasureString(leaveMessage).X) * messageScale + 5;
             spriteBatch.Draw(xButtonTexture, new Rectangle(X_OFFSET, 606, 32, 32), Color.White * TransitionAlpha);
             // Dark grey is drawn first at +1 px and white over it, which gives a drop shadow.
             // Swapping the order would hide the white text.
@@ -211,9 +210,9 @@ namespace AvatarBlockWar.Screens.GameScreens
             // only the host can return to lobby
             if (networkSession.IsHost)
             {
-                spriteBatch.Draw(aButtonTexture, new Rectangle((int)XButtonOffset, 606, 32, 32), Color.White * TransitionAlpha);
-                spriteBatch.DrawString(font, returnMessage, new Vector2(XButtonOffset + 41, 608), Color.DarkGray * TransitionAlpha, 0, Vector2.Zero, messageScale, SpriteEffects.None, 0);
-                spriteBatch.DrawString(font, returnMessage, new Vector2(XButtonOffset + 40, 607), Color.White * TransitionAlpha, 0, Vector2.Zero, messageScale, SpriteEffects.None, 0);
+                spriteBatch.Draw(aButtonTexture, new Rectangle((int)aButtonOffset, 606, 32, 32), Color.White * TransitionAlpha);
+                spriteBatch.DrawString(font, returnMessage, new Vector2(aButtonOffset + 41, 608), Color.DarkGray * TransitionAlpha, 0, Vector2.Zero, messageScale, SpriteEffects.None, 0);
+                spriteBatch.DrawString(font, returnMessage, new Vector2(aButtonOffset + 40, 607), Color.White * TransitionAlpha, 0, Vector2.Zero, messageScale, SpriteEffects.None, 0);
             }
 
             spriteBatch.End();

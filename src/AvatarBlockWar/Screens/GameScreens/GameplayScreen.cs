@@ -200,9 +200,9 @@ namespace AvatarBlockWar.Screens.GameScreens
                                         input.GamePadWasConnected[(int)playerIndex];
 
             // A pad unplugged since the last frame pauses the game just as a pause press does.
-            if (input.IsPauseGame((PlayerIndex?)playerIndex) || gamePadDisconnected)
+            if (input.IsPauseGame(playerIndex) || gamePadDisconnected)
             {
-                ScreenManager.AddScreen(new PauseMenuScreen(networkSession, gameLogic), (PlayerIndex?)playerIndex);
+                ScreenManager.AddScreen(new PauseMenuScreen(networkSession, gameLogic), playerIndex);
 
                 return false;
             }

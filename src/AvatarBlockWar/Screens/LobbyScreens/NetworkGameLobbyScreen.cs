@@ -229,7 +229,7 @@ namespace AvatarBlockWar.Screens.LobbyScreens
                 Program.numberOfLives = packetReader.ReadInt32();
                 Program.isNative = packetReader.ReadBoolean();
 
-                byte[] cubes = packetReader.ReadBytes((int)(packetReader.Length - packetReader.Position));
+                byte[] cubes = packetReader.ReadBytes(packetReader.Length - packetReader.Position);
                 Program.currentBlockMap3D = BuildMap(cubes, ScreenManager.Game.Content);
             }
         }

@@ -143,9 +143,6 @@ namespace AvatarBlockWar.Screens.MenuScreens
             SpriteBatch sb = ScreenManager.spriteBatch;
             SpriteFont sf = ScreenManager.font;
 
-            Color grayColor = Color.DarkGray * TransitionAlpha;
-            Color whiteColor = Color.White * TransitionAlpha;
-
             sb.Begin();
             // Exactly one branch matches, because currentPage stays within 0 to 2.
             if (currentPage == 0)
@@ -251,10 +248,10 @@ namespace AvatarBlockWar.Screens.MenuScreens
                           bottomTextScale,
                           SpriteEffects.None,
                           0);
-            // Right-aligned so the counter ends at x 1152 (1280 - 128), mirroring the left margin.
+            // Right-aligned so the counter ends at x 1152 (1280 - xOffset), mirroring the left margin.
             sb.DrawString(sf,
                           pageText,
-                          new Vector2((1280 - 128) - pageOffset + 1, 608),
+                          new Vector2((1280 - xOffset) - pageOffset + 1, 608),
                           Color.DarkGray * TransitionAlpha,
                           0f,
                           Vector2.Zero,
@@ -263,7 +260,7 @@ namespace AvatarBlockWar.Screens.MenuScreens
                           0);
             sb.DrawString(sf,
                           pageText,
-                          new Vector2((1280 - 128) - pageOffset, 607),
+                          new Vector2((1280 - xOffset) - pageOffset, 607),
                           Color.White * TransitionAlpha,
                           0f,
                           Vector2.Zero,

@@ -130,13 +130,13 @@ namespace AvatarBlockWar.Screens.MenuScreens
             sb.Begin();
 
             // Create the location and rotation for the screen title's graphics text
-            Vector2 gamertagLocation = new Vector2(xOffset, yOffset + 10);
+            Vector2 titleLocation = new Vector2(xOffset, yOffset + 10);
             Vector2 rotationOrigin = Vector2.Zero;
             Color textColor = Color.White * TransitionAlpha;
             float textScale = 2;
 
             // Slide the title text off the screen during state transitions            
-            gamertagLocation.Y -= transitionOffset * 100;            
+            titleLocation.Y -= transitionOffset * 100;            
 
             // Subclass content is drawn before the black bars in the same batch. Anything it
             // places in the top 150 or bottom 120 pixels is covered by the bars.
@@ -150,7 +150,7 @@ namespace AvatarBlockWar.Screens.MenuScreens
             // Draw the shadow
             sb.DrawString(sf,
                           title,
-                          new Vector2(gamertagLocation.X + 1, gamertagLocation.Y + 1),
+                          new Vector2(titleLocation.X + 1, titleLocation.Y + 1),
                           Color.White * TransitionAlpha,
                           0f,
                           rotationOrigin,
@@ -160,7 +160,7 @@ namespace AvatarBlockWar.Screens.MenuScreens
             // Draw the actual string
             sb.DrawString(sf,
                           title,
-                          gamertagLocation,
+                          titleLocation,
                           textColor,
                           0f,
                           rotationOrigin,
@@ -177,7 +177,7 @@ namespace AvatarBlockWar.Screens.MenuScreens
             float bottomTextScale = 1;            
             string exitText = "Exit from this screen";
             sb.Draw (bButtonTexture,
-                     new Rectangle(128, 606, 32, 32),
+                     new Rectangle(xOffset, 606, 32, 32),
                      Color.White * TransitionAlpha);
             // Dark gray shadow one pixel right and down, drawn first so the white text lands on
             // top.

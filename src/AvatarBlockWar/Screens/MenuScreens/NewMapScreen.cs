@@ -112,18 +112,17 @@ namespace AvatarBlockWar.Screens.MenuScreens
                     // drawn with this font.
                     if (!ScreenManager.font.Characters.Contains(charText[i]))
                     {
-                        // '@'
-                        charText[i] = Convert.ToChar(64);
+                        charText[i] = '@';
                     }
                 }
 
-                String returnString = String.Empty;
+                String mapName = String.Empty;
                 for (int i = 0; i < charText.Length; i++)
                 {
-                    returnString += charText[i].ToString();
+                    mapName += charText[i].ToString();
                 }
                 // Stored globally before the gameplay screen loads.
-                Program.selectedMapName = returnString;
+                Program.selectedMapName = mapName;
 
                 // ControllingPlayer must be set, because Value throws when it is null.
                 LoadingScreen.Load(ScreenManager, true, ControllingPlayer.Value,

@@ -149,9 +149,7 @@ namespace AvatarBlockWar.Screens.NetworkScreens
             try
             {
                 // End the async Find Sessions operation.
-                AvailableNetworkSessionCollection availableSessions;
-
-                availableSessions = NetworkSession.EndFind(e.AsyncResult);
+                AvailableNetworkSessionCollection availableSessions = NetworkSession.EndFind(e.AsyncResult);
 
                 // Check the number of sessions found
                 if (availableSessions.Count == 0)
