@@ -35,7 +35,7 @@ namespace Cameras
         {
             // The height offset is added only in Update, and view and projection stay unset until
             // Update runs.
-            cameraPosition = playerPosition - (CAMERA_OFFSET * PlayerDirection); ;
+            cameraPosition = playerPosition - (CAMERA_OFFSET * PlayerDirection);
             cameraUp = Vector3.Up;
         }
 

@@ -44,19 +44,19 @@ namespace AvatarBlockWar.MapObjects
             // first Get or SetCubeValue call throws.
             switch (TerrainType)
             {
-                case (byte)0:
+                case 0:
                     // New flat grasslands map
                     CreateStandardTerrain(content.Load<Texture2D>(@"HeightMaps/flatGrass"));
                     break;
-                case (byte)1:
+                case 1:
                     // New rocky grasslands map
                     CreateStandardTerrain(content.Load<Texture2D>(@"HeightMaps/rockyGrass"));
                     break;
-                case (byte)2:
+                case 2:
                     // New sand canyon map
                     CreateSandTerrain(content.Load<Texture2D>(@"HeightMaps/sandCanyon"));
                     break;
-                case (byte)3:
+                case 3:
                     // New rocky mountains map
                     CreateStandardTerrain(content.Load<Texture2D>(@"HeightMaps/rockyMountains"));
                     break;

@@ -14,7 +14,7 @@ namespace AvatarBlockWar.MapObjects
         
         //Das kleine Menü:
         public byte[] blockSelectionMenu = new byte[] { 2, 3, 4, 5 };
-        public Vector3 selectedBlock = new Vector3(0, 0, 0);
+        public Vector3 selectedBlock = Vector3.Zero;
         public byte selectionPosition = 0;
         /// <summary>
         /// Starts equal to blockSelectionMenu[0], matching selectionPosition 0.
@@ -109,8 +109,8 @@ namespace AvatarBlockWar.MapObjects
                     // Last reachable grid row: cubeTypes.Length / 5 - 1, floored at 0. With 17
                     // types this is 17 / 5 - 1 = 2. The formula ignores the two types skipped at
                     // the front, so the last row's cells may not all map to existing types.
-                    int tempbigCubeTypes = CubeQuadManager.cubeTypes.Length / NUMBER_OF_BLOCKS_PER_ROW > 0 ? CubeQuadManager.cubeTypes.Length / NUMBER_OF_BLOCKS_PER_ROW -1 : 0;
-                    if (selectionBigCubeMenu[1] < tempbigCubeTypes)
+                    int lastGridRow = CubeQuadManager.cubeTypes.Length / NUMBER_OF_BLOCKS_PER_ROW > 0 ? CubeQuadManager.cubeTypes.Length / NUMBER_OF_BLOCKS_PER_ROW -1 : 0;
+                    if (selectionBigCubeMenu[1] < lastGridRow)
                         selectionBigCubeMenu[1] += 1;
                 }
 
@@ -145,7 +145,7 @@ namespace AvatarBlockWar.MapObjects
             for (int i = 0; i < blockSelectionMenu.Length; i++)
             {
                 //Erst raus:
-                spriteBatch.Draw(cubeEngine.cubeTextureMap, new Rectangle((rectangleX - cubeWidthHeight) + cubeWidthHeight, //links-unten Anfang
+                spriteBatch.Draw(cubeEngine.cubeTextureMap, new Rectangle(rectangleX, //links-unten Anfang
                          rectangleY + (cubeWidthHeight + cubeSpace), cubeWidthHeight, cubeWidthHeight),
 
                         new Rectangle((int)(CubeQuadManager.cubeTypes[blockSelectionMenu[i]].cubeTextureOffset[0].X * 4096),
@@ -212,7 +212,7 @@ namespace AvatarBlockWar.MapObjects
                     xPos += 156;
 
                     //...5!
-                    if (xBlock == 5)
+                    if (xBlock == NUMBER_OF_BLOCKS_PER_ROW)
                     {
                         xBlock = 0;
                         xPos = 276;

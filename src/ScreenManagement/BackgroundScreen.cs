@@ -73,7 +73,6 @@ namespace ScreenManagement
             SpriteBatch spriteBatch = ScreenManager.spriteBatch;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             Rectangle fullscreen = new Rectangle(0,0,viewport.Width,viewport.Height);
-            SpriteFont fontMessage = ScreenManager.font;
             
             spriteBatch.Begin();
 

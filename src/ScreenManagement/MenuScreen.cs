@@ -206,7 +206,6 @@ namespace ScreenManagement
             // make sure our entries are in the right place before we draw them
             UpdateMenuEntryLocations();
 
-            GraphicsDevice graphics = ScreenManager.GraphicsDevice;
             SpriteBatch sb = ScreenManager.spriteBatch;
             SpriteFont sf = ScreenManager.font;
 

@@ -89,11 +89,11 @@ namespace AvatarBlockWar.BloomPostprocess
 
             // One texel step is 1 / width, so this pass blurs only horizontally. It reads
             // renderTarget1 and writes renderTarget2.
-            SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
+            SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
             DrawFullscreenQuad(renderTarget1, renderTarget2, gaussianBlurEffect, graphicsDevice, spriteBatch);
 
             // The vertical pass writes back into renderTarget1, which the combine pass then reads.
-            SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
+            SetBlurEffectParameters(0, 1.0f / renderTarget1.Height);
             DrawFullscreenQuad(renderTarget2, renderTarget1, gaussianBlurEffect, graphicsDevice, spriteBatch);
 
             // The scene target must be unbound before it can be used as a texture below.

@@ -291,8 +291,8 @@ namespace AvatarBlockWar.DataStorage
                 result.AsyncWaitHandle.Close();
 
                 // make sure our byte is set to fit the values accessed.
-                int byteValue = 1179648;
-                byteToReturn = new byte[byteValue];
+                int byteCount = 1179648;
+                byteToReturn = new byte[byteCount];
 
                 // Check if container exists, then perform the load methods.
                 if (container.FileExists(mapFileName))
@@ -306,7 +306,7 @@ namespace AvatarBlockWar.DataStorage
                     byte blockZ = myReader.ReadByte();
                     byte blockY = myReader.ReadByte();
 
-                    for (int i = 0; i < byteValue; i++)
+                    for (int i = 0; i < byteCount; i++)
                         byteToReturn[i] = myReader.ReadByte();
                 }
             }
@@ -377,7 +377,7 @@ namespace AvatarBlockWar.DataStorage
         /// <param name="mapNameToCheck">The mapname (without extension (".map")) to check.</param>
         public static bool CheckIfMapExist(StorageDevice storageDevice, string mapNameToCheck)
         {
-            bool updt_mapExist = false;
+            bool mapExists = false;
 
             string[] mapNames = GetMapNames(storageDevice);
 
@@ -392,12 +392,12 @@ namespace AvatarBlockWar.DataStorage
                 // The name without its ".map" extension is compared, so "a.b.map" matches "a.b".
                 if (Path.GetFileNameWithoutExtension(mapname) == mapNameToCheck)
                 {
-                    updt_mapExist = true;
+                    mapExists = true;
                     break;
                 }
             }
 
-            return updt_mapExist;
+            return mapExists;
         }
 
         /// <summary>
@@ -453,8 +453,8 @@ namespace AvatarBlockWar.DataStorage
                 {
                     try
                     {
-                        AsyncCallback result = new AsyncCallback(SetCommonStorageDevice);
-                        StorageDevice.BeginShowSelector(result, null);
+                        AsyncCallback callback = new AsyncCallback(SetCommonStorageDevice);
+                        StorageDevice.BeginShowSelector(callback, null);
                     }
                     catch (Exception ex)
                     {
